@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SYDENOR
+{
+    [CreateAssetMenu(menuName = "SF/DataListCodeGen")]
+    public class SDataListCodeGen : ScriptableObject
+    {
+    }
+}

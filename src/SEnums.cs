@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SYDENOR
+{
+    public class SEnums
+    {
+    }
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+namespace SYDENOR
+{
+    /// <summary>
+    /// 体积单元
+    /// </summary>
+    public class SVolumeCell : MonoBehaviour
+    {
+        /// <summary>
+        /// Set by the owning SVolume in Awake, so a cell without a parent volume throws on trigger.
+        /// </summary>
+        SVolume _volume;
+
+        public SVolume volume { set { _volume = value; } }
+
+        /// <summary>
+        /// Hook for subclasses to reject targets after the tag has matched; the default accepts all
+        /// of them.
+        /// </summary>
+        protected virtual bool  OnTargetFilter(Transform target)
+        {
+            return true; 
+        }
+        /// <summary>
+        /// 3D trigger callback, so a 3D Collider is needed on this object or on the other one.
+        /// </summary>
+        void OnTriggerEnter(Collider other)
+        {
+            var otherTrans = other.transform;
+
+            if (SVolumeManager.Instance == null)
+            {
+                return;
+            }
+
+            string volidTag = _volume._volumeTriggerTag;
+            // An empty tag disables the cell completely.
+            if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
+            {
+                if (!OnTargetFilter(otherTrans)) return;
+                _volume.trigger_cell_enter();
+            }
+        }
+
+        void OnTriggerExit(Collider other)
+        {
+            var otherTrans = other.transform;
+
+            if (SVolumeManager.Instance == null)
+            {
+                return;
+            }
+            string volidTag = _volume._volumeTriggerTag;
+            if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
+            {
+                if (!OnTargetFilter(otherTrans)) return;
+                _volume.trigger_cell_exit();
+            }
+        }
+
+    }
+}
