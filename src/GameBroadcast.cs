@@ -77,11 +77,9 @@ namespace SYDENOR
         static CustomMessageGOSender _customMsgGOSender = new CustomMessageGOSender();
 
         /// <summary>
-        /// The filter returns true to skip a transform. Its type is Func&lt;bool, Transform&gt;
-        /// (input bool, output Transform), yet it is called with a Transform and its result is
-        /// tested as a bool.
+        /// The filter takes a transform and returns true to skip it.
         /// </summary>
-        static int handle_broadcast(Vector3 pos, GOChecker checker, GOSender sender, Func<bool, Transform> filter = null)
+        static int handle_broadcast(Vector3 pos, GOChecker checker, GOSender sender, Func<Transform, bool> filter = null)
         {
 
             var count = checker.OnOverlapTest(pos, _tempColliders);
@@ -127,7 +125,7 @@ namespace SYDENOR
         }
 
         // 广播给盒子范围
-        public static void BroadcastMessage(Vector3 pos, BoxGOChecker box, Func<bool, Transform> filter, string msg, params object[] args)
+        public static void BroadcastMessage(Vector3 pos, BoxGOChecker box, Func<Transform, bool> filter, string msg, params object[] args)
         {
             // The shared sender is filled here, so a message handler that broadcasts again
             // overwrites it.
@@ -145,7 +143,7 @@ namespace SYDENOR
             return _sphereGOChecker;
         }
 
-        public static void BroadcastMessage(Vector3 pos, SphereGOChecker sphere, Func<bool, Transform> filter, string msg, params object[] args)
+        public static void BroadcastMessage(Vector3 pos, SphereGOChecker sphere, Func<Transform, bool> filter, string msg, params object[] args)
         {
             _msgGOSender._message = msg;
             _msgGOSender._args = args;
@@ -162,7 +160,7 @@ namespace SYDENOR
             return _customMsgGOSender;
         }
 
-        public static void Broadcast(Vector3 pos, GOChecker checker, Func<bool, Transform> filter, GOSender sender)
+        public static void Broadcast(Vector3 pos, GOChecker checker, Func<Transform, bool> filter, GOSender sender)
         {
             handle_broadcast(pos, checker, sender, filter);
         }

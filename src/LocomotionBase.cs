@@ -201,7 +201,7 @@ namespace SYDENOR
         public bool _faceLeft;
         public virtual string GetStateString()
         {
-            return SUtils.GetListString( _actionList, e => e.GetType().Name );
+            return SUtils.GetListString<LocomotionAction>( _actionList, e => e.GetType().Name );
         }
 
         /// <summary>

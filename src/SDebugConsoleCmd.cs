@@ -22,6 +22,11 @@ namespace SYDENOR
         public const int PARSE_ERR = 2;
         public const int NOT_FOUND_CMD = 3;
         public const int ARGS_COUNT_ERR = 4;
+        public enum CmdStatus
+        {
+            Executed = SUCCESS,
+            ArgsError = ARGS_COUNT_ERR
+        }
         public string _cmdsName;
         public bool _enable = false;
         public Dictionary<string, SDebugConsoleCmd> _cmdMap = new Dictionary<string, SDebugConsoleCmd>();

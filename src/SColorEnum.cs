@@ -1,0 +1,12 @@
+namespace SYDENOR
+{
+    public enum SColorEnum
+    {
+        Black,
+        Blue,
+        Green,
+        Red,
+        Yellow,
+        White
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYDENOR
+{
+    public enum SVolumeEvents
+    {
+        Active,
+        Inactive
+    }
+}
