@@ -192,6 +192,11 @@ namespace SYDENOR
         {
             PoolInterface obj;
             int lastIndex = _freeList.Count - 1;
+            if (lastIndex < 0 && _option._recycleWhenObtain)
+            {
+                RecycleAll();
+                lastIndex = _freeList.Count - 1;
+            }
             // An empty free list triggers growth by _perloadCount. With 0 free, 3 handed out and
             // _perloadCount 2, the requested size is 0 + 2, and two new objects are created.
             if (lastIndex < 0)

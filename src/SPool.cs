@@ -71,6 +71,10 @@ namespace SYDENOR
                     continue;
                 }
 
+                if (_optionTemplate != null)
+                {
+                    _optionTemplate.CopyToTarget(item._option);
+                }
                 item.initPrefab(this);
                 this._prefabsMap.Add(name, item);
             }
@@ -226,6 +230,11 @@ namespace SYDENOR
         {
             Transform trans = null;
             int lastIndex = _freeList.Count - 1;
+            if (lastIndex < 0 && _option._recycleWhenObtain)
+            {
+                RecycleAll();
+                lastIndex = _freeList.Count - 1;
+            }
             if (lastIndex < 0)
             {
                 bool expandSucceed = _expandFreeList(_freeList.Count + _option._perloadCount);
@@ -401,6 +410,12 @@ namespace SYDENOR
                 // _cullInterval after init have no effect.
                 _cullIntervalWaitInstruction = new WaitForSeconds(_option._cullInterval);
                 _pool.StartCoroutine(_cullProcess());
+            }
+
+            if (_option._autoRecycleFlag)
+            {
+                _recycleIntervalWaitInstruction = new WaitForSeconds(_option._recycleInterval);
+                _pool.StartCoroutine(_recycleProcess());
             }
 
             Creating = false;

@@ -6,8 +6,8 @@ namespace SYDENOR
     public static class SPoolUtils
     {
         /// <summary>
-        /// The result is not attached to any SObjectPool. initPrefab is not called, so nothing is
-        /// preloaded until the first Obtain, and _pool stays null, which Culling dereferences.
+        /// The result is not attached to any SObjectPool: initCount objects are preloaded, and
+        /// _pool stays null, which Culling dereferences.
         /// </summary>
         public static Objects CreatePool<T>(int initCount)
         {
@@ -15,7 +15,9 @@ namespace SYDENOR
             option._initLoadCount = initCount;
             // Grows one object at a time when the pool runs empty.
             option._perloadCount = 1;
-            return new Objects(typeof(T), option);
+            var objects = new Objects(typeof(T), option);
+            objects.initPrefab(null);
+            return objects;
         }
 
         public static SSimplePool<T> CreateSimplePool<T>(Func<T> func, int initCount)

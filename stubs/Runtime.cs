@@ -21,8 +21,10 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) => Objects.Add(go);
 
+        /// <summary>Ends play: every object is destroyed (OnDisable, OnDestroy), then the registries are emptied.</summary>
         internal static void Reset()
         {
+            foreach (var go in Objects.ToArray()) DestroyNow(go);
             foreach (var go in Objects) { go._destroyed = true; foreach (var c in go._components) c._destroyed = true; }
             Objects = new List<GameObject>();
             Coroutines = new List<Coroutine>();

@@ -27,5 +27,27 @@ namespace SYDENOR.Tests
         public void Dispose() => Application.logMessageReceived -= OnLog;
 
         protected static void Frames(int count, float delta = 1f / 60f) => Engine.Run(count, delta);
+
+        /// <summary>Sets a serialized field, as a scene file does before Awake.</summary>
+        protected static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>Adds a component to an inactive object, lets setup fill its fields, then activates it (Awake), as a scene loads.</summary>
+        protected static T Place<T>(string name, System.Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            setup?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
     }
 }
