@@ -293,6 +293,14 @@ namespace SYDENOR
         }
         void Update()
         {
+            if (Input.GetKeyDown(_activeKey))
+            {
+                consoleActiveFlag = !consoleActiveFlag;
+            }
+            if (consoleActiveFlag && Input.GetKeyDown(KeyCode.Return))
+            {
+                parseInput();
+            }
         }
     }
 }

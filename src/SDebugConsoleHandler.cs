@@ -17,11 +17,11 @@ namespace SYDENOR
             _args = args;
         }
         /// <summary>
-        /// True when the given count is at least the number of arguments actually passed.
+        /// True when at least the given count of arguments was passed.
         /// </summary>
         public bool CheckArgsCount(int count)
         {
-            return count >= GetArgCount();
+            return GetArgCount() >= count;
         }
         public string GetArg(int index)
         {

@@ -58,7 +58,7 @@ namespace SYDENOR
 
         void Awake()
         {
-
+            _instance = this;
         }
 
         void OnDestroy()
