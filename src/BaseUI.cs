@@ -87,7 +87,8 @@ namespace SYDENOR
 
         BaseUI findChild(string childName)
         {
-            return null;
+            var child = transform.Find(childName);
+            return child == null ? null : child.GetComponent<BaseUI>();
         }
 
         /// <summary>
@@ -214,11 +215,24 @@ namespace SYDENOR
 
         public void PushChild(string childName)
         {
-
+            var child = findChild(childName);
+            if (child != null)
+            {
+                PushAt(child, child.transform.localPosition);
+            }
         }
         public void PopChild(string childName = null)
         {
-
+            if (string.IsNullOrEmpty(childName))
+            {
+                Pop();
+                return;
+            }
+            var child = findChild(childName);
+            if (child != null)
+            {
+                Pop(child.UIId);
+            }
         }
 
         /// <summary>

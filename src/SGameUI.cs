@@ -17,7 +17,9 @@ namespace SYDENOR
         public delegate int ButtonInputHandler();
 
         [Header("Transform")]
+        [SerializeField]
         BaseUI _root = null;//Canvas下的第一层只有一个节点
+        [SerializeField]
         BaseUI _topRoot = null;
         [SerializeField]
         BaseUI _dialogUI;
@@ -187,6 +189,10 @@ namespace SYDENOR
         }
         void Update()
         {
+            if (_buttonHandler != null)
+            {
+                publish_input_event(_buttonHandler());
+            }
         }
 
         /// <summary>
