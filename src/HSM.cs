@@ -135,6 +135,7 @@ namespace SYDENOR
         public string GetHSMStateTree() 
         {
             StringBuilder sb = new StringBuilder();
+            _rootState.appendStateTree( sb , 0 );
             return sb.ToString();
         }
 
@@ -344,6 +345,27 @@ namespace SYDENOR
         public virtual void Execute() { }
         public virtual void Exit() { }
         public virtual bool Event( int ev , int arg1 , string arg2 ) { return false; }
+
+        /// <summary>
+        /// One line per state, indented by depth; the active child is marked with '*'.
+        /// </summary>
+        internal void appendStateTree( StringBuilder sb , int depth )
+        {
+            if ( _children == null )
+            {
+                return;
+            }
+            for ( int i = 0; i < _children.Count; i++ )
+            {
+                sb.Append( ' ' , depth * 2 ).Append( _children[ i ]._simpleName );
+                if ( i == _currChild )
+                {
+                    sb.Append( " *" );
+                }
+                sb.Append( '\n' );
+                _children[ i ].appendStateTree( sb , depth + 1 );
+            }
+        }
 
         public string GetHSMStateString() 
         {

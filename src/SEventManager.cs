@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace SYDENOR
 {
@@ -105,7 +106,13 @@ namespace SYDENOR
 
         public string DumpStatus()
         {
-            return "";
+            StringBuilder builder = new StringBuilder();
+            foreach ( var pair in _eventMap )
+            {
+                builder.Append(string.Format("event : {0} >\n", pair.Key));
+                builder.Append(pair.Value.ToString());
+            }
+            return builder.ToString();
         }
 
         public class EventVector
@@ -205,6 +212,20 @@ namespace SYDENOR
                         map.Add(key, action);
                     }
                 }
+            }
+
+            public override string ToString()
+            {
+                StringBuilder builder = new StringBuilder();
+                builder.Append(string.Format("listeners = {0}\n", _events.Count));
+                if ( _eventsMap != null )
+                {
+                    foreach ( var key in _eventsMap.Keys )
+                    {
+                        builder.Append(string.Format("key : {0}\n", key));
+                    }
+                }
+                return builder.ToString();
             }
 
             internal bool hasEventListener(Action<object[]> action)

@@ -177,6 +177,16 @@ namespace SYDENOR
         public string GetSActions()
         {
             StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < _passArray.Length; ++i)
+            {
+                sb.Append(string.Format("pass : {0} >\n", i));
+                // Listed in run order: the last in the list runs first.
+                var list = _passArray[i]._list;
+                for (int j = list.Count - 1; j >= 0; --j)
+                {
+                    sb.Append(string.Format("  {0}\n", list[j].GetType().Name));
+                }
+            }
 
             return sb.ToString();
         }

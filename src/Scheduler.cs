@@ -12,6 +12,7 @@ namespace SYDENOR
     {
         public class Schedule
         {
+            public string _key;
             public Func<bool>[] _callback;
             public int _currentFuncIndex;
 
@@ -51,6 +52,7 @@ namespace SYDENOR
             }
 
             Schedule schedule = new Schedule();
+            schedule._key = key;
             schedule._callback = funcs;
             schedule._currentFuncIndex = 0;
             _executeList.Add(schedule);
@@ -58,7 +60,15 @@ namespace SYDENOR
 
         public void RemoveTask(string key)
         {
-
+            // Dropping the callbacks ends the schedule on its next Update, so this is safe during
+            // a tick too.
+            for (int i = 0; i < _executeList.Count; i++)
+            {
+                if (_executeList[i]._key == key)
+                {
+                    _executeList[i]._callback = null;
+                }
+            }
         }
 
         public void ClearTask()

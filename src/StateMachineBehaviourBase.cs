@@ -410,7 +410,13 @@ namespace SYDENOR
 
         public string getStateControllerStatus()
         {
-            return new System.Text.StringBuilder().ToString(); 
+            var sb = new System.Text.StringBuilder();
+            for (int i = 0; i < _currentStates.Length; ++i)
+            {
+                var state = _currentStates[i];
+                sb.Append(string.Format("layer {0} : {1}\n", i, state == null ? "null" : state._name));
+            }
+            return sb.ToString();
         }
     }
 

@@ -74,6 +74,7 @@ namespace SYDENOR.Tests
             SEventManager.Instance.AddEventListener("hit", args => got.Add("keyed " + args[0]), "k");
             SEventManager.Instance.TriggerEvent("hit", 7);
             Assert.Equal(new[] { "plain 7", "keyed 7" }, got);
+            Assert.Equal("event : hit >\nlisteners = 1\nkey : k\n", SEventManager.Instance.DumpStatus());
 
             SEventManager.Instance.RemoveEventListener("hit", "k");
             Assert.False(SEventManager.Instance.HasEventListener("hit", "k"));
@@ -141,6 +142,7 @@ namespace SYDENOR.Tests
             hsm.GetState("move", "walk").SetNextState("run");
             hsm.updateHSM();
             Assert.Equal(" > move > run > ", hsm.GetHSMStateString());
+            Assert.Equal("idle\nmove *\n  walk\n  run *\n", hsm.GetHSMStateTree());
         }
 
         [Fact]
