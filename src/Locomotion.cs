@@ -41,6 +41,7 @@ namespace SYDENOR
             {
                 action = Activator.CreateInstance(actionType) as T;
                 allActions[(int)type] = action;
+                _actionMap[actionType] = action;
             }
             return action as T;
         }

@@ -110,6 +110,7 @@ namespace SYDENOR
                     if( _arrivedCallback != null )
                     {
                         _arrivedCallback( true );
+                        _arrivedCallback = null;
                     }
                     return true;
                 }

@@ -83,6 +83,11 @@ namespace SYDENOR
         /// <param name="visible"></param>
         public void SetVisible(bool visible)
         {
+            var renderers = GetComponentsInChildren<Renderer>(true);
+            for (var i = 0; i < renderers.Length; i++)
+            {
+                renderers[i].enabled = visible;
+            }
         }
     }
 }

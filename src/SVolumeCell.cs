@@ -22,6 +22,15 @@ namespace SYDENOR
             return true; 
         }
         /// <summary>
+        /// The cell's own filter, then the manager's target filter where one is set.
+        /// </summary>
+        bool pass_filter(Transform target)
+        {
+            var filter = SVolumeManager.Instance._targetFilter;
+            return OnTargetFilter(target) && (filter == null || filter(target));
+        }
+
+        /// <summary>
         /// 3D trigger callback, so a 3D Collider is needed on this object or on the other one.
         /// </summary>
         void OnTriggerEnter(Collider other)
@@ -37,7 +46,7 @@ namespace SYDENOR
             // An empty tag disables the cell completely.
             if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
             {
-                if (!OnTargetFilter(otherTrans)) return;
+                if (!pass_filter(otherTrans)) return;
                 _volume.trigger_cell_enter();
             }
         }
@@ -53,7 +62,7 @@ namespace SYDENOR
             string volidTag = _volume._volumeTriggerTag;
             if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
             {
-                if (!OnTargetFilter(otherTrans)) return;
+                if (!pass_filter(otherTrans)) return;
                 _volume.trigger_cell_exit();
             }
         }

@@ -272,10 +272,9 @@ namespace UnityEngine.AI
             if (!isOnNavMesh || isStopped || !_hasPath) return;
             var to = _destination - transform.position;
             float dist = to.magnitude;
-            if (dist <= m_StoppingDistance || dist < 1e-4f) return;
-            var step = to.normalized * Math.Min(m_Speed * dt, dist);
-            if (updatePosition) transform.position = transform.position + step;
-            if (updateRotation) transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0, to.z));
+            if (dist == 0 || dist <= m_StoppingDistance) return;
+            if (updatePosition) transform.position = m_Speed * dt >= dist ? _destination : transform.position + to.normalized * (m_Speed * dt);
+            if (updateRotation && to.x * to.x + to.z * to.z > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0, to.z));
         }
     }
 
