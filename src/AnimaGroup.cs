@@ -43,7 +43,7 @@ namespace SYDENOR
                 for( int i = 0; i < _animations.Count; i++ )
                 {
                     AnimationCell cell = _animations[i];
-                    _animSet.Add( cell._stateName );
+                    _animSet.Add( cell.GetStateName() );
                 }
             }
         }

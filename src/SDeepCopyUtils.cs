@@ -26,8 +26,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// T needs a parameterless constructor; only public instance fields are copied one level
-        /// deep, and copyByMark is ignored.
+        /// T needs a parameterless constructor; public instance fields are copied one level deep,
+        /// or, with copyByMark, only the fields marked with FieldCopyMark.
         /// </summary>
         public static List<T> DeepCopy<T>(List<T> source, bool copyByMark = false)
         {
@@ -40,7 +40,10 @@ namespace SYDENOR
                 T s = source[i];
                 // A null element still produces a new object, but CopyPublicFields on null throws.
                 T t = (T)Activator.CreateInstance(typeof(T));
-                SReflectUtils.CopyPublicFields(s, t);
+                if (copyByMark)
+                    SReflectUtils.CopyFields(s, t);
+                else
+                    SReflectUtils.CopyPublicFields(s, t);
                 ret.Add(t);
             }
             return ret;
@@ -57,7 +60,10 @@ namespace SYDENOR
             {
                 T s = source[i];
                 T t = (T)Activator.CreateInstance(typeof(T));
-                SReflectUtils.CopyPublicFields(s, t);
+                if (copyByMark)
+                    SReflectUtils.CopyFields(s, t);
+                else
+                    SReflectUtils.CopyPublicFields(s, t);
                 ret[i] = t;
             }
             return ret;

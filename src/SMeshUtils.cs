@@ -6,8 +6,41 @@ namespace SYDENOR
     //工具类。
     public class SMeshUtils
     {
+        /// <summary>
+        /// Six faces (front, back, left, right, top, bottom) of four corners each, in the order
+        /// SetSpriteUVToRect indexes them (face * 4 + corner): bottom-right, bottom-left, top-left,
+        /// top-right as seen from outside the face.
+        /// </summary>
         public static void CreateCube(Mesh mesh, Vector3 size)
         {
+            Vector3[] normals = { new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(0, -1, 0) };
+            Vector3[] rights = { new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(1, 0, 0), new Vector3(1, 0, 0) };
+            Vector3[] ups = { new Vector3(0, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1), new Vector3(0, 0, -1) };
+            float[] cornerX = { 0.5f, -0.5f, -0.5f, 0.5f };
+            float[] cornerY = { -0.5f, -0.5f, 0.5f, 0.5f };
+
+            var vertices = new Vector3[24];
+            var triangles = new int[36];
+            var uvs = new List<Vector2>(24);
+            for (int face = 0; face < 6; face++)
+            {
+                for (int corner = 0; corner < 4; corner++)
+                {
+                    var point = normals[face] * 0.5f + rights[face] * cornerX[corner] + ups[face] * cornerY[corner];
+                    vertices[face * 4 + corner] = Vector3.Scale(point, size);
+                    uvs.Add(new Vector2(cornerX[corner] + 0.5f, cornerY[corner] + 0.5f));
+                }
+                int[] faceTriangles = { 0, 1, 2, 0, 2, 3 };
+                for (int i = 0; i < 6; i++)
+                {
+                    triangles[face * 6 + i] = face * 4 + faceTriangles[i];
+                }
+            }
+
+            mesh.Clear();
+            mesh.vertices = vertices;
+            mesh.triangles = triangles;
+            mesh.SetUVs(0, uvs);
         }
 
         public static void SetSpriteUVToRect(Sprite spr, List<Vector2> uvs, int FaceID = 0, int RotateType = 0)

@@ -152,6 +152,9 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         readonly Dictionary<int, List<Vector2>> _uvs = new Dictionary<int, List<Vector2>>();
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; _uvs.Clear(); }
         public void GetUVs(int channel, List<Vector2> uvs)
         {
             uvs.Clear();
