@@ -12,19 +12,11 @@ namespace UnityEngine.SceneManagement
         internal readonly int _handle;
         internal Scene(int handle) { _handle = handle; }
         public string name => SceneManager._names.TryGetValue(_handle, out var n) ? n : (_handle == Runtime.DontDestroyScene ? "DontDestroyOnLoad" : null);
-        public bool IsValid() => SceneManager._names.ContainsKey(_handle) || _handle == Runtime.DontDestroyScene;
-        public bool isLoaded => IsValid();
-        public int handle => _handle;
         public GameObject[] GetRootGameObjects()
         {
             int h = _handle;
             return Runtime.Objects.Where(g => g._scene == h && g._transform._parent == null).ToArray();
         }
-        public int rootCount => GetRootGameObjects().Length;
-        public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
-        public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
-        public override bool Equals(object o) => o is Scene s && s._handle == _handle;
-        public override int GetHashCode() => _handle;
     }
 
     public class SceneManager
@@ -76,8 +68,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object =>
             _assets.TryGetValue(path, out var list) ? list.Select(As<T>).FirstOrDefault(x => x != null) : null;
 
-        public static Object Load(string path) => Load<Object>(path);
-
         public static T[] LoadAll<T>(string path) where T : Object =>
             _assets.Where(p => path == "" || p.Key == path || p.Key.StartsWith(path + "/"))
                 .SelectMany(p => p.Value).Select(As<T>).Where(x => x != null).ToArray();
@@ -100,7 +90,7 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
             var o = Find(key);
-            return new AsyncOperationHandle<TObject>(o is TObject t ? t : ConvertAsset<TObject>(o), o != null);
+            return new AsyncOperationHandle<TObject>(o is TObject t ? t : ConvertAsset<TObject>(o));
         }
 
         static T ConvertAsset<T>(Object o) => o is GameObject go && typeof(Component).IsAssignableFrom(typeof(T)) ? go.GetComponent<T>() : default;
@@ -108,24 +98,18 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
         {
             var go = Find(key) as GameObject;
-            return new AsyncOperationHandle<GameObject>(go == null ? null : Object.Instantiate(go, parent, instantiateInWorldSpace), go != null);
+            return new AsyncOperationHandle<GameObject>(go == null ? null : Object.Instantiate(go, parent, instantiateInWorldSpace));
         }
     }
 }
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     /// <summary>Already complete: the stand-in loads at once.</summary>
     public struct AsyncOperationHandle<TObject>
     {
         readonly TObject _result;
-        readonly bool _ok;
-        internal AsyncOperationHandle(TObject result, bool ok) { _result = result; _ok = ok; }
-        public TObject Result => _result;
-        public bool IsDone => true;
-        public AsyncOperationStatus Status => _ok ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
+        internal AsyncOperationHandle(TObject result) { _result = result; }
         public TObject WaitForCompletion() => _result;
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(_result);
     }

@@ -9,16 +9,12 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public struct AnimatorStateInfo
     {
         internal string _name;
-        internal float _normalizedTime;
         public bool IsName(string name) => _name == name;
-        public float normalizedTime => _normalizedTime;
-        public int shortNameHash => _name == null ? 0 : _name.GetHashCode();
     }
 
     public class Animator : Behaviour
@@ -27,14 +23,13 @@ namespace UnityEngine
         {
             public List<(string state, StateMachineBehaviour[] behaviours)> states = new List<(string, StateMachineBehaviour[])>();
             public string current, pending;
-            public float pendingTime, enterTime;
         }
         internal readonly List<Layer> _layers = new List<Layer>();
 
         public int layerCount => _layers.Count;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { _name = _layers[layerIndex].current, _normalizedTime = Time.time - _layers[layerIndex].enterTime };
+            new AnimatorStateInfo { _name = _layers[layerIndex].current };
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -47,7 +42,6 @@ namespace UnityEngine
                 return;
             }
             _layers[layer].pending = stateName;
-            _layers[layer].pendingTime = normalizedTime;
         }
 
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour =>
@@ -68,25 +62,18 @@ namespace UnityEngine
                     foreach (var b in Behaviours(l, l.current)) b.OnStateExit(this, GetCurrentAnimatorStateInfo(i), i);
                 l.current = l.pending;
                 l.pending = null;
-                l.enterTime = Time.time;
                 foreach (var b in Behaviours(l, l.current)) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(i), i);
             }
         }
     }
 
-    public sealed class AnimationClip : Object
-    {
-        public float length { get; set; }
-    }
+    public sealed class AnimationClip : Object { }
 
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
-        public float length => frequency == 0 ? 0 : (float)samples / frequency;
+        internal float length;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, length = frequency == 0 ? 0 : (float)lengthSamples / frequency };
     }
 
     /// <summary>isPlaying from Play until the clip's length has passed in unscaled time, paused time not counted.</summary>
@@ -145,8 +132,7 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public sealed class Mesh : Object
@@ -199,7 +185,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
         public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out var v) ? v : 0;
         public static bool GetMouseButtonDown(int button) => _mouseDown.Contains(button);
-        public static Vector3 mousePosition { get; internal set; }
     }
 
     public class GUI

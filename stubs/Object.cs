@@ -24,7 +24,6 @@ namespace UnityEngine
         public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
 
         public static void Destroy(Object obj) => Runtime.DestroyLater(obj);
-        public static void Destroy(Object obj, float t) => Runtime.DestroyLater(obj);
         public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Runtime.DontDestroyOnLoad(target);
 
@@ -73,7 +72,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _components.Find(c => type.IsInstanceOfType(c) && !c._destroyed);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public T[] GetComponents<T>() => _components.FindAll(c => c is T && !c._destroyed).ConvertAll(c => (T)(object)c).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -103,7 +101,6 @@ namespace UnityEngine
         public void SendMessage(string methodName) => Runtime.SendMessage(this, methodName, null, false);
         public void SendMessage(string methodName, object value) => Runtime.SendMessage(this, methodName, value, true);
 
-        public SceneManagement.Scene scene => new SceneManagement.Scene(_scene);
     }
 
     public class Component : Object
@@ -116,7 +113,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _go.GetComponent(type);
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public bool CompareTag(string tag) => _go.tag == tag;
@@ -140,9 +136,7 @@ namespace UnityEngine
         internal bool _awoken, _started, _enableCalled;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Runtime.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutines(this, routine);
-        public void StopAllCoroutines() => Runtime.StopCoroutines(this, null);
-        public static void print(object message) => Debug.Log(message);
+        public void StopAllCoroutines() => Runtime.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
@@ -167,7 +161,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 _lp;
         internal Quaternion _lr = Quaternion.identity;
@@ -178,7 +172,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => _lp; set => _lp = value; }
         public Quaternion localRotation { get => _lr; set => _lr = value; }
         public Vector3 localScale { get => _ls; set => _ls = value; }
-        public Vector3 localEulerAngles { get => _lr.eulerAngles; set => _lr = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -190,12 +183,12 @@ namespace UnityEngine
             get => _parent == null ? _lr : _parent.rotation * _lr;
             set => _lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls);
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -204,7 +197,6 @@ namespace UnityEngine
             var local = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public Transform root => _parent == null ? this : _parent.root;
@@ -249,8 +241,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
     }
 
     public sealed class RectTransform : Transform
@@ -278,7 +268,7 @@ namespace UnityEngine
     public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+    public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {

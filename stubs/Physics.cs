@@ -119,8 +119,7 @@ namespace UnityEngine
             }
             return mask;
         }
-        public static int NameToLayer(string layerName) => _names.Where(p => p.Value == layerName).Select(p => p.Key).DefaultIfEmpty(-1).First();
-        public static string LayerToName(int layer) => _names.TryGetValue(layer, out var n) ? n : "";
+        internal static int NameToLayer(string layerName) => _names.Where(p => p.Value == layerName).Select(p => p.Key).DefaultIfEmpty(-1).First();
     }
 
     public class Physics
@@ -250,8 +249,6 @@ namespace UnityEngine.AI
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool pathPending => false;
-        public bool hasPath => _hasPath;
-        public Vector3 destination { get => _destination; set => SetDestination(value); }
         public Vector3 pathEndPosition => _hasPath ? _destination : transform.position;
         public float remainingDistance => _hasPath ? (_destination - transform.position).magnitude : 0;
 
@@ -265,7 +262,6 @@ namespace UnityEngine.AI
 
         public void Move(Vector3 offset) => transform.position = transform.position + offset;
 
-        public void ResetPath() => _hasPath = false;
 
         internal void Step(float dt)
         {

@@ -328,9 +328,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in Coroutines.Where(c => c._owner == owner && (which == null || c == which)).ToList())
+            foreach (var co in Coroutines.Where(c => c._owner == owner).ToList())
             {
                 co._done = true;
                 Coroutines.Remove(co);

@@ -279,9 +279,9 @@ namespace SYDENOR.Tests
     public class StateControllerTests : EngineTest, StateController.StateListener
     {
         readonly List<string> _log = new List<string>();
-        public void OnStateEnter(StateBase state) => _log.Add("enter " + state._name);
-        public void OnStateExit(StateBase state) => _log.Add("exit " + state._name);
-        public void OnStateEvent(StateBase state, int ev, object arg) { }
+        void StateController.StateListener.OnStateEnter(StateBase state) => _log.Add("enter " + state._name);
+        void StateController.StateListener.OnStateExit(StateBase state) => _log.Add("exit " + state._name);
+        void StateController.StateListener.OnStateEvent(StateBase state, int ev, object arg) { }
 
         static PlayerState State(string name)
         {
