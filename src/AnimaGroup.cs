@@ -32,8 +32,8 @@ namespace SYDENOR
         public List<AnimationCell> _animations = new List<AnimationCell>();
         HashSet<string> _animSet;
         /// <summary>
-        /// Built once from the raw _stateName fields, not from GetStateName. Empty names are not
-        /// resolved, and later list edits are not seen.
+        /// Built once from each cell's GetStateName, so an empty state name is taken from the clip;
+        /// later list edits are not seen.
         /// </summary>
         public void init_animation_names()
         {

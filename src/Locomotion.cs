@@ -79,8 +79,7 @@ namespace SYDENOR
 
 
         /// <summary>
-        /// _actionMap is never filled in the code shown, so only the label prints before the base
-        /// state.
+        /// Lists the types of the actions made by GetOrCreateLocomotionAction, then the base state.
         /// </summary>
         public override string GetStateString()
         {
