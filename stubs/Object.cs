@@ -27,7 +27,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Runtime.DontDestroyOnLoad(target);
 
-        public static Object Instantiate(Object original) => Runtime.Instantiate(original, null);
         public static T Instantiate<T>(T original) where T : Object => (T)Runtime.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Runtime.Instantiate(original, parent);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Runtime.Instantiate(original, parent, worldPositionStays);
@@ -128,7 +127,7 @@ namespace UnityEngine
             get => m_Enabled;
             set { if (m_Enabled == value) return; m_Enabled = value; Runtime.EnabledChanged(this); }
         }
-        public bool isActiveAndEnabled => m_Enabled && _go.activeInHierarchy;
+        internal bool isActiveAndEnabled => m_Enabled && _go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -190,8 +189,8 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var s = lossyScale;
             var local = Quaternion.Inverse(rotation) * (p - position);
@@ -199,7 +198,7 @@ namespace UnityEngine
         }
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
-        public Transform root => _parent == null ? this : _parent.root;
+        internal Transform root => _parent == null ? this : _parent.root;
         public void SetParent(Transform parent) => SetParent(parent, true);
         public void SetParent(Transform parent, bool worldPositionStays)
         {

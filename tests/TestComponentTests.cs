@@ -14,7 +14,7 @@ namespace SYDENOR.Tests
             Set(entry, "_prefab", Engine.NewPrefab("TestAutoRecycle"));
             entry._option._autoRecycleFlag = true;
             entry._option._recycleInterval = 1f;
-            var pool = Place<SPool>("Test1", p => p._prefabOptions.Add(entry));
+            Place<SPool>("Test1", p => p._prefabOptions.Add(entry));
             Place<TestPool>("TestPool", t => t._testMode = TestPool.TestMode.AutoRecycleTest);
             Frames(180);
             Assert.InRange(entry.Count, 2, 8);
