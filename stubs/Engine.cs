@@ -24,12 +24,14 @@ namespace UnityEngine
             _pendingClicks.Clear();
 
             StartPending();
+            Time.deltaTime = Time.fixedDeltaTime;
             while (_fixedTime + Time.fixedDeltaTime <= Time.time + 1e-6f)
             {
                 _fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 Physics.CheckTriggers();
             }
+            Time.deltaTime = delta * Time.timeScale;
             StartPending();
             Broadcast("Update");
             Runtime.ResumeCoroutines();
