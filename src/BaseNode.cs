@@ -80,6 +80,7 @@ namespace SYDENOR
         {
             _initFlag = false;
             _activeFlag = true;
+            OnReset();
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ namespace SYDENOR
     {
         private STimer _timerCD = new STimer();
         private bool _coolFlag = false;
+        private float _coolTime;
 
         public bool isCooling
         {
@@ -30,7 +31,7 @@ namespace SYDENOR
         public CoolTimer() { }
         public CoolTimer( float coolTime )
         {
-            _timerCD.interval = coolTime;
+            _timerCD.interval = _coolTime = coolTime;
         }
         /// <summary>
         /// Restart(-1) reuses the timer's stored interval.
@@ -49,7 +50,7 @@ namespace SYDENOR
             _coolFlag = true;
             if ( time < 0 ) 
             {
-                _timerCD.Restart( -1 );
+                _timerCD.Restart( _coolTime );
             }
             else 
             {

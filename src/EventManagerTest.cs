@@ -36,8 +36,7 @@ namespace SYDENOR
 
             if (GUI.Button(new Rect(500.0f, 0, 200, 100.0f), "add"))
             {
-                // Despite the "add" label, this button removes the keyed listener.
-                SEventManager.Instance.RemoveEventListener("test", "callbackKey");
+                SEventManager.Instance.AddEventListener("test", TestCallback);
             }
         }
     }

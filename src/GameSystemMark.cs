@@ -21,7 +21,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Not read by GameSystems; systems run in the order the assembly lists the types.
+        /// Higher priority systems are created, initialised and updated first; ties run in the
+        /// order the assembly lists the types.
         /// </summary>
         public int priority = 0;
         private LifecycleMode _lifeCycleMode;

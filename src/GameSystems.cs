@@ -75,9 +75,10 @@ namespace SYDENOR
             }
             _initFlag = true;
 
-            // Only exported (public) types of this assembly are scanned.
+            // Only exported (public) types of this assembly are scanned; higher priority first, ties
+            // in the assembly's order.
             var types = GetType().Assembly.GetExportedTypes().
-                Where(t => select_type(t)).ToArray();
+                Where(t => select_type(t)).OrderByDescending(t => get_mark(t).priority).ToArray();
 
             foreach(var type in types)
             {

@@ -26,16 +26,16 @@ namespace SYDENOR
         /// </summary>
         public void Init(int state,float changeRate)
         {
-            // Starting in ST_To_1 sets the value to 1, so the first update only snaps it into
-            // ST_1. Starting in ST_To_0 leaves the value unchanged.
+            // Starting in ST_To_1 rises from 0, starting in ST_To_0 falls from 1.
             _state = state;
             _changeRate = changeRate;
             switch (_state)
             {
                 case ST_0:
+                case ST_To_1:
                     _currentStateValue = 0f;
                     break;
-                case ST_To_1:
+                case ST_To_0:
                 case ST_1:
                     _currentStateValue = 1;
                     break;

@@ -64,10 +64,14 @@ namespace SYDENOR
                 {
                     if(_list[i] is T)
                     {
-                        // End is called even if the action never started, and removed actions are
-                        // not returned to the pool.
-                        _list[i].End();
+                        // As clearPass: End only if it started, then Cancel, and back to the pool.
+                        var action = _list[i];
+                        action._reset();
                         _list.RemoveAt(i);
+                        if(_parent._actionPool != null)
+                        {
+                            _parent._actionPool.Back(action);
+                        }
                     }
                 }
             }

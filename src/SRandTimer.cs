@@ -99,9 +99,9 @@ namespace SYDENOR
             }
 
             _prevTime = Time.time;
-            // Measures real elapsed game time since the last call and scales it, so polling rate
-            // does not change the count.
-            return deltaPrevTime * Time.timeScale;
+            // Measures elapsed game time since the last call (Time.time is already scaled), so
+            // polling rate does not change the count.
+            return deltaPrevTime;
         }
     }
 }

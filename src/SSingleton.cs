@@ -164,13 +164,15 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Any destroyed instance clears the static, even a duplicate that was never the registered
-        /// one.
+        /// Only the registered instance clears the static; destroying a duplicate keeps Instance.
         /// </summary>
         private void OnDestroy()
         {
             SingletonDestroy();
-            _instance = null;
+            if (_instance == this)
+            {
+                _instance = null;
+            }
         }
     }
 

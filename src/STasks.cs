@@ -116,16 +116,21 @@ namespace SYDENOR
                 }
                 _currTasks.CopyTo(0, _copyTasks, 0, c);
 
-                // Going backwards lets RemoveAt(i) leave lower indexes valid. A task removed from
-                // the list during this loop shifts those indexes, so the wrong entry can be
-                // removed.
+                // A task removed or cleared from this executor during the loop is skipped, and a
+                // finished task is removed by itself, not by its index in the copy.
                 for (int i=c-1; i>=0; --i)
                 {
-                    bool result = _copyTasks[i].callUpdate();
+                    var task = _copyTasks[i];
+                    if (task._currExecutor != this)
+                    {
+                        continue;
+                    }
+
+                    bool result = task.callUpdate();
 
                     if(result)
                     {
-                        _currTasks.RemoveAt(i);
+                        _currTasks.Remove(task);
                     }
                 }
             }

@@ -143,7 +143,7 @@ namespace SYDENOR
             }
 
             _prevTime = Time.time;
-            return deltaPrevTime * Time.timeScale;
+            return deltaPrevTime;
         }
 
         public float GetTimeRate()

@@ -65,6 +65,7 @@ namespace SYDENOR
             base.OnStateExit(animator, stateInfo, layerIndex);
 
             _controller?.callOnStateExit(this);
+            _controller?.clearCurrentStateBase(this, layerIndex);
         }
 
         public void SetCurrAnim(string group, string anim) {
@@ -367,7 +368,7 @@ namespace SYDENOR
             {
                 if (_currentStates[i] != null)
                 {
-                    _currentStates[i].callActionTrans(cmd);
+                    _currentStates[i].callActionTrans(i, cmd);
                 }
             }
             return 0;
@@ -378,7 +379,7 @@ namespace SYDENOR
             var state = _currentStates[layerIndex];
             if (state != null)
             {
-                return state.callActionTrans(cmd);
+                return state.callActionTrans(layerIndex, cmd);
             }
 
             return 0;
@@ -398,11 +399,11 @@ namespace SYDENOR
                 }
                 if (i == backRetLayer)
                 {
-                    res = state.callActionTrans(cmd);
+                    res = state.callActionTrans(i, cmd);
                 }
                 else
                 {
-                    state.callActionTrans(cmd);
+                    state.callActionTrans(i, cmd);
                 }
             }
             return res;

@@ -32,6 +32,29 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void TimersCountGameTimeUnderTimeScale()
+        {
+            foreach (var scale in new[] { 0.5f, 2f })
+            {
+                Engine.Reset();
+                Time.timeScale = scale;
+                var timer = new STimer(1f);
+                var rand = new SRandTimer(1f, 1f);
+                timer.Restart();
+                rand.Restart();
+                float timerAt = -1, randAt = -1;
+                for (int i = 0; i < 300 && (timerAt < 0 || randAt < 0); i++)
+                {
+                    Frames(1, 0.01f);
+                    if (timer.OverTime()) timerAt = Time.time;
+                    if (rand.OverTime()) randAt = Time.time;
+                }
+                Assert.InRange(timerAt, 0.99f, 1.03f);
+                Assert.InRange(randAt, 0.99f, 1.03f);
+            }
+        }
+
+        [Fact]
         public void SRealTimerCountsWhileTimeScaleIsZero()
         {
             Time.timeScale = 0;
@@ -59,6 +82,13 @@ namespace SYDENOR.Tests
             Assert.True(cool.isCooling);
             Frames(6, 0.1f);
             Assert.True(cool.isReady);
+
+            cool.StartCoolDown(0.3f);
+            Frames(4, 0.1f);
+            Assert.True(cool.isReady);
+            cool.StartCoolDown();
+            Frames(5, 0.1f);
+            Assert.True(cool.isCooling);
         }
     }
 
@@ -190,6 +220,10 @@ namespace SYDENOR.Tests
         {
             var instance = AutoSingleton.Instance;
             Assert.Equal("(singleton) " + typeof(AutoSingleton), instance.gameObject.name);
+            Assert.Same(instance, AutoSingleton.Instance);
+
+            Object.Destroy(new GameObject("duplicate").AddComponent<AutoSingleton>().gameObject);
+            Frames(1);
             Assert.Same(instance, AutoSingleton.Instance);
         }
 

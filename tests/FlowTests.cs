@@ -36,6 +36,11 @@ namespace SYDENOR.Tests
             process.updateProcessNode();
             Assert.False(parallel.IsNodeActive());
             Assert.True(process.IsRootActive());
+
+            process.GetRoot().RemoveNode(parallel);
+            process.GetRoot().AddNode(parallel);
+            process.updateProcessNode();
+            Assert.Equal(new[] { "a init", "a init" }, log);
         }
 
         [Fact]
@@ -101,6 +106,28 @@ namespace SYDENOR.Tests
             Assert.False(endless.isExecuting);
         }
 
+        [Fact]
+        public void TasksRemovedOrClearedDuringAnUpdateAreNotRunAgain()
+        {
+            var log = new List<string>();
+            var executor = STasks.CreateTaskExecutor();
+            int aRuns = 0, cRuns = 0;
+            var a = STasks.CreateTask(null, () => { aRuns++; return false; }, i => log.Add("A " + i));
+            executor.AddAction(a);
+            executor.AddAction(STasks.CreateTask(null, () => true, i => log.Add("B " + i)));
+            executor.AddAction(STasks.CreateTask(null, () => { executor.RemoveAction(a); return ++cRuns == 2; }, i => log.Add("C " + i)));
+            executor.UpdateTasks();
+            executor.UpdateTasks();
+            Assert.Equal(new[] { "A True", "B False", "C False" }, log);
+            Assert.Equal(0, aRuns);
+            Assert.True(executor.IsEmpty());
+
+            executor.AddAction(STasks.CreateUpdateTask(() => false));
+            executor.AddAction(STasks.CreateUpdateTask(() => { executor.ClearActions(); return true; }));
+            executor.UpdateTasks();
+            Assert.True(executor.IsEmpty());
+        }
+
         public class Count : SMicroAction
         {
             public static List<string> Log = new List<string>();
@@ -142,6 +169,8 @@ namespace SYDENOR.Tests
             actions.PushAction(pool.ObtainAction<Other>(), 1);
             actions.RemoveAction<Other>(1);
             Assert.Null(actions.FindAction<Other>(1));
+            Assert.Equal("cancel side", Count.Log[Count.Log.Count - 1]);
+            Assert.Equal(0, pool[typeof(Other)].ObtainCount);
         }
 
         [Fact]
@@ -187,19 +216,27 @@ namespace SYDENOR.Tests
             Assert.Equal(new[] { "awake", "fixed", "update", "late", "update", "late", "destroy" }, log);
         }
 
-        [Fact]
-        public void S2StateMachineRisesAndFallsAtItsRate()
+        public class Fader : MonoBehaviour
         {
-            var machine = new S2StateMachine();
-            machine.Init(S2StateMachine.ST_0, 2f);
-            machine.ChangeState_1();
-            for (int i = 0; i < 3; i++) { Frames(1, 0.2f); machine.UpdateState(); }
-            Assert.Equal(1.2f, machine.currentStateValue, 3);
-            Frames(1, 0.2f); machine.UpdateState();
+            public S2StateMachine Machine = new S2StateMachine();
+            void FixedUpdate() => Machine.UpdateState();
+        }
+
+        [Fact]
+        public void S2StateMachineRisesAndFallsAtItsRateInFixedUpdate()
+        {
+            var machine = new GameObject("Fader").AddComponent<Fader>().Machine;
+            machine.Init(S2StateMachine.ST_To_1, 2f);
+            Frames(2, 0.05f);
+            Assert.Equal(0.2f, machine.currentStateValue, 3);
+            Frames(9, 0.05f);
             Assert.Equal(1f, machine.currentStateValue);
             machine.ChangeState_0();
-            Frames(1, 0.2f); machine.UpdateState();
-            Assert.Equal(0.6f, machine.currentStateValue, 3);
+            Frames(2, 0.05f);
+            Assert.Equal(0.8f, machine.currentStateValue, 3);
+            machine.Init(S2StateMachine.ST_To_0, 2f);
+            Frames(1, 0.05f);
+            Assert.InRange(machine.currentStateValue, 0.85f, 0.95f);
         }
 
         [Fact]
@@ -242,6 +279,23 @@ namespace SYDENOR.Tests
     [GameSystemMark(GameSystemMark.LifecycleMode.Scene, true, false)]
     public class WaveSystem : ScoreSystem { }
 
+    [GameSystemMark(GameSystemMark.LifecycleMode.Game, false, true, priority = 5)]
+    public class Mid5 : IGameSystem
+    {
+        public static List<string> Order = new List<string>();
+        public void InitSystem() => Order.Add("init " + GetType().Name);
+        public void DestroySystem() { }
+        public void UpdateSystem() => Order.Add("update " + GetType().Name);
+        public void FixedUpdateSystem() { }
+        public void HandleEvent(string ev, object[] args) => Order.Add(ev + " " + GetType().Name);
+    }
+
+    [GameSystemMark(GameSystemMark.LifecycleMode.Game, false, true, priority = 1)]
+    public class Low1 : Mid5 { }
+
+    [GameSystemMark(GameSystemMark.LifecycleMode.Game, false, true, priority = 9)]
+    public class Top9 : Mid5 { }
+
     public class GameSystemTests : EngineTest
     {
         [Fact]
@@ -256,6 +310,8 @@ namespace SYDENOR.Tests
             Assert.Equal(new[] { "init", "update", "hit 3" }, score.Log);
             Assert.Equal(new[] { "init", "fixed", "hit 3" }, wave.Log);
             Assert.True(SUtils.FindInSceneRootNode("GameSystemRuntime"));
+            Assert.Equal(new[] { "init Top9", "init Mid5", "init Low1", "update Top9", "update Mid5", "update Low1", "hit Top9", "hit Mid5", "hit Low1" },
+                Mid5.Order.GetRange(0, 9));
 
             systems.StartGameSystemRuntime();
             Assert.Contains(Errors, e => e.Contains("GameSystemRuntime exists"));
@@ -298,7 +354,7 @@ namespace SYDENOR.Tests
             var animator = go.AddComponent<Animator>();
             PlayerState idle = State("idle"), run = State("run"), aim = State("aim");
             Engine.AddAnimatorLayer(animator, ("idle", new StateBase[] { idle }), ("run", new StateBase[] { run }));
-            Engine.AddAnimatorLayer(animator, ("aim", new StateBase[] { aim }));
+            Engine.AddAnimatorLayer(animator, ("aim", new StateBase[] { aim }), ("rest", new StateBase[0]));
             var checker = go.AddComponent<AnimaChecker>();
             checker._playAnimName = "run";
             go.SetActive(true);
@@ -309,11 +365,17 @@ namespace SYDENOR.Tests
             Assert.Equal(new[] { "enter run", "enter aim" }, _log);
             Assert.Equal("layer 0 : run\nlayer 1 : aim\n", controller.getStateControllerStatus());
             Assert.Equal(12, controller.CallStateTrans(12));
+            Assert.Equal(12, controller.CallStateTrans(12, 1));
+            Assert.Equal(12, controller.CallStateTransAll(12, 1));
             Assert.Same(aim, controller.GetCurrentState(1));
+            aim.changeState("rest", 1);
+            Frames(1);
+            Assert.Null(controller.GetCurrentState(1));
+            Assert.Equal(0, controller.CallStateTrans(12, 1));
 
             run.changeState("idle");
             Frames(1);
-            Assert.Equal("exit run", _log[2]);
+            Assert.Equal("exit run", _log[3]);
             Assert.Same(idle, controller.GetCurrentState(0));
 
             var fired = new List<float>();

@@ -38,7 +38,7 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
-        public void EventManagerTestButtonsTriggerAndRemove()
+        public void EventManagerTestButtonsTriggerRemoveAndAdd()
         {
             SEventManager.Dispose();
             Place<EventManagerTest>("EventManagerTest");
@@ -47,7 +47,7 @@ namespace SYDENOR.Tests
                 Engine.ClickButton(label);
                 Frames(1);
             }
-            Assert.Equal(new[] { "test2222 >>>> ", "test >>>> ", "test >>>> " }, Logs.Where(l => l.StartsWith("test")).Select(l => l.Substring(0, l.IndexOf('>') + 5)));
+            Assert.Equal(new[] { "test2222 >>>> ", "test >>>> ", "test >>>> ", "test2222 >>>> ", "test >>>> " }, Logs.Where(l => l.StartsWith("test")).Select(l => l.Substring(0, l.IndexOf('>') + 5)));
         }
     }
 }
