@@ -343,8 +343,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Picks the smallest absolute dot with forward, that is the target most nearly
-        /// perpendicular to facing. Both directly ahead (dot 1) and behind (dot -1) score worst.
+        /// Picks the target most directly in front: the smallest angle between forward and the
+        /// direction to the target.
         /// </summary>
         public static Transform GetDirectClosestTarget( Transform user , List<Transform> targets )
         {
@@ -356,7 +356,7 @@ namespace SYDENOR
                 Transform t = targets[ i ];
                 Vector3 dir = t.position - user.position;
                 dir = dir.normalized;
-                float angle = Mathf.Abs( Vector3.Dot( forward , dir ) );
+                float angle = Vector3.Angle( forward , dir );
                 if ( angle < dot )
                 {
                     dot = angle;
@@ -429,8 +429,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Like CheckHitPoint, but only counts colliders carrying tag. overrideDistance is not
-        /// read; the ray length is always the start-to-end distance.
+        /// Like CheckHitPoint, but only counts colliders carrying tag. An overrideDistance above 0
+        /// sets the ray's length; otherwise it is the start-to-end distance.
         /// </summary>
         public static Vector3? CheckHitPointByTag( Vector3 start , Vector3 end , int rayCastLayer , string tag , float overrideDistance = -1 ) 
         {
@@ -439,6 +439,10 @@ namespace SYDENOR
             Vector3 d = end - start;
             float dis = d.magnitude;
             ray.direction = d / dis;
+            if ( overrideDistance > 0 )
+            {
+                dis = overrideDistance;
+            }
             _tempV3.Clear();
 
             int count = Physics.RaycastNonAlloc( ray , _tempRaycast , dis , rayCastLayer );

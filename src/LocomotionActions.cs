@@ -82,9 +82,9 @@ namespace SYDENOR
                 Vector3 frameMoveVelo = _veloV3 * Time.smoothDeltaTime;
                 var ct = _locomotion.characterController;
                 Transform targ = targetTrans;
-                // With stopPathFind the agent was disabled in SetTargetAndVelo, yet it is still
-                // moved through navMeshAgent here. This branch also needs a non-null agent.
-                if( _stopPathFind )
+                // Only when path finding is kept does it move through the agent, which must exist;
+                // otherwise the CharacterController, else the transform.
+                if( !_stopPathFind )
                 {
                     _locomotion.navMeshAgent.Move( frameMoveVelo );
                 }

@@ -266,6 +266,11 @@ namespace SYDENOR
             }
 
             trans = _handleObtain(lastIndex);
+            if (parent != null)
+            {
+                trans.SetParent(parent, false);
+                trans.localPosition = localPos;
+            }
             return trans;
         }
 

@@ -184,6 +184,10 @@ namespace SYDENOR
         private T _create(Transform parent)
         {
             var newObj = _createPrefabFunc.Invoke();
+            if (_onCreateCallback != null)
+            {
+                _onCreateCallback(newObj);
+            }
             return newObj;
         }
 

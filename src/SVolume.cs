@@ -28,18 +28,21 @@ namespace SYDENOR
             }
         }
 
+        int _cellsIn;
         /// <summary>
-        /// Called once per cell entered. Duplicate enters are ignored by the group, but the first
-        /// cell to exit removes the whole volume even if the target is still in another cell.
+        /// Called once per cell entered; the volume is entered with its first cell and exited with
+        /// its last.
         /// </summary>
         public void trigger_cell_enter()
         {
-            SSingleton<SVolumeManager>.Instance.TriggerEnterVolume(this);
+            if (_cellsIn++ == 0)
+                SSingleton<SVolumeManager>.Instance.TriggerEnterVolume(this);
         }
 
         public void trigger_cell_exit()
         {
-            SSingleton<SVolumeManager>.Instance.TriggerExitVolume(this);
+            if (--_cellsIn == 0)
+                SSingleton<SVolumeManager>.Instance.TriggerExitVolume(this);
         }
 
         void Awake()

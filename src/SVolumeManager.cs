@@ -17,11 +17,9 @@ namespace SYDENOR
         /// 目标过滤器
         /// </summary>
         public Func<Transform, bool> _targetFilter;
-        /// <summary>
-        /// Does not reset _defaultGroup.
-        /// </summary>
         public void Clear()
         {
+            _defaultGroup.Clear();
             for (var i = 0; i < _groupList.Count; i++)
             {
                 _groupList[i].Clear();
@@ -173,14 +171,14 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// With an empty queue, the previous volume gets Inactive, current moves to previous, and
-        /// current is cleared. The volume that was current is not sent Inactive on that frame.
+        /// With an empty queue, the volume that was current gets Inactive, moves to previous, and
+        /// current is cleared.
         /// </summary>
         public void UpdateGroup()
         {
             if (_volumeQueue.Count <= 0)
             {
-                _prevVolume?.OnVolumeInactive();
+                _currVolume?.OnVolumeInactive();
                 _prevVolume = _currVolume;
                 _currVolume = null;
                 return;
@@ -202,9 +200,8 @@ namespace SYDENOR
 
             if (maxPriVolume != _currVolume)
             {
-                // The volume that gets Inactive is the old _prevVolume, not the outgoing current
-                // one; the outgoing one only gets it on a later change.
-                _prevVolume?.OnVolumeInactive();
+                // The outgoing current volume gets Inactive before the new one gets Active.
+                _currVolume?.OnVolumeInactive();
                 _prevVolume = _currVolume;
 
                 _currVolume = maxPriVolume;

@@ -34,7 +34,7 @@ namespace SYDENOR
             // The mode is read once in Awake, so switching to AutoRecycleTest later keeps the 2 to
             // 6 s back interval.
             if (_testMode == TestMode.AutoRecycleTest)
-                _timerBack.SetIntervalRange(0.5f, 0.6f);
+                _timerBack.SetIntervalRangeMinMax(0.5f, 0.6f);
         }
         List<Transform> temp = new List<Transform>();
         int addCount = 0;

@@ -29,6 +29,11 @@ namespace SYDENOR.Tests
             pool.Back(bullet, "Bullet");
             Assert.False(bullet.gameObject.activeSelf);
             Assert.Contains("pool : Test1 >\n[Bullet] enable = True, free = 2, obtain = 0, total = 2", SPools.DumpState());
+
+            var holder = new GameObject("holder").transform;
+            var placed = pool["Bullet"].Obtain(holder, new Vector3(1, 2, 3));
+            Assert.Equal(holder, placed.parent);
+            Assert.Equal(new Vector3(1, 2, 3), placed.localPosition);
         }
 
         [Fact]
@@ -147,6 +152,10 @@ namespace SYDENOR.Tests
             var n = simple.Obtain();
             simple.Back(n);
             Assert.Equal(3, simple.FreeCount);
+            var created = new System.Collections.Generic.List<object>();
+            simple._onCreateCallback = created.Add;
+            for (int i = 0; i < 4; i++) simple.Obtain();
+            Assert.Equal(new object[] { 4 }, created);
 
             var objects = SPoolUtils.CreatePool<Item>(2);
             Assert.Equal(2, objects.FreeCount);

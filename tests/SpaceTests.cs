@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -72,7 +73,8 @@ namespace SYDENOR.Tests
             Assert.Same(c, AIHelper.GetFarthest(user, list));
             Assert.Same(b, AIHelper.GetClosestTarget(user, list));
             Assert.Equal(0, AIHelper.GetClosestTargetIndex(user, list));
-            Assert.Same(c, AIHelper.GetDirectClosestTarget(user, new List<Transform> { b, c }));
+            var behind = new GameObject("behind").transform; behind.position = new Vector3(0, 0, -1);
+            Assert.Same(b, AIHelper.GetDirectClosestTarget(user, new List<Transform> { c, behind, b }));
 
             Box("front", new Vector3(0, 0, 3), 13);
             Box("back", new Vector3(0, 0, 6), 13, tag: "Glass");
@@ -82,6 +84,8 @@ namespace SYDENOR.Tests
             Assert.Equal(new Vector3(0, 0, 2.5f), AIHelper.CheckHitPoint(Vector3.zero, new Vector3(0, 0, 10), wall));
             Assert.Equal(new Vector3(0, 0, 5.5f), AIHelper.CheckHitPointByTag(Vector3.zero, new Vector3(0, 0, 10), wall, "Glass"));
             Assert.Null(AIHelper.CheckHitPointByTag(Vector3.zero, new Vector3(0, 0, 10), wall, "Door"));
+            Assert.Null(AIHelper.CheckHitPointByTag(Vector3.zero, new Vector3(0, 0, 10), wall, "Glass", 3));
+            Assert.Equal(new Vector3(0, 0, 5.5f), AIHelper.CheckHitPointByTag(Vector3.zero, new Vector3(0, 0, 1), wall, "Glass", 10));
 
             var hits = new List<RaycastHit>();
             Physics.Raycast(new Ray(new Vector3(0, 0, 10), -Vector3.forward), out var h1, 20, wall);
@@ -127,7 +131,7 @@ namespace SYDENOR.Tests
             Assert.Equal("ahead", Assert.Single(found).name);
         }
 
-        static SVolume Volume(string name, int priority, Vector3 pos, string group = null)
+        static SVolume Volume(string name, int priority, Vector3 pos, string group = null, params Vector3[] moreCells)
         {
             var go = new GameObject(name);
             go.SetActive(false);
@@ -136,9 +140,12 @@ namespace SYDENOR.Tests
             volume._priority = priority;
             volume._volumeGroupId = group;
             go.AddComponent<Receiver>();
-            var cell = Box(name + "Cell", pos, trigger: true, size: new Vector3(4, 4, 4));
-            cell.AddComponent<SVolumeCell>();
-            cell.transform.SetParent(go.transform);
+            foreach (var at in new[] { pos }.Concat(moreCells))
+            {
+                var cell = Box(name + "Cell", at, trigger: true, size: new Vector3(4, 4, 4));
+                cell.AddComponent<SVolumeCell>();
+                cell.transform.SetParent(go.transform);
+            }
             var art = new GameObject("art");
             art.AddComponent<SpriteRenderer>();
             art.transform.SetParent(go.transform);
@@ -187,6 +194,35 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void VolumeEventsAlternateAndAVolumeSpansAllItsCells()
+        {
+            var manager = Place<SVolumeManager>("Volumes");
+            var log = new List<string>();
+            Volume("Forest", 1, Vector3.zero).GetComponent<Receiver>().Log = log;
+            Volume("Camp", 2, new Vector3(1, 0, 0)).GetComponent<Receiver>().Log = log;
+            Volume("Tent", 3, new Vector3(2, 0, 0)).GetComponent<Receiver>().Log = log;
+            var hero = Box("hero", new Vector3(-10, 0, 0), tag: "player");
+            foreach (var x in new[] { -1.8f, -0.7f, 0.6f, -0.7f, -1.8f, -10f })
+            {
+                hero.transform.position = new Vector3(x, 0, 0);
+                Frames(2, 0.02f);
+            }
+            Assert.Equal(new[] { "Active Forest", "Inactive Forest", "Active Camp", "Inactive Camp", "Active Tent",
+                "Inactive Tent", "Active Camp", "Inactive Camp", "Active Forest", "Inactive Forest" }, log);
+
+            var bridge = Volume("Bridge", 0, new Vector3(20, 0, 0), null, new Vector3(23, 0, 0));
+            foreach (var x in new[] { 19f, 21.5f, 24f })
+            {
+                hero.transform.position = new Vector3(x, 0, 0);
+                Frames(2, 0.02f);
+            }
+            Assert.Same(bridge, manager.GetCurrVolume());
+            manager.Clear();
+            Assert.Null(manager.GetCurrVolume());
+            Assert.Null(manager.GetQueueFirst());
+        }
+
+        [Fact]
         public void GroundDistanceAndFlatRaycast()
         {
             Box("ground", new Vector3(0, -0.5f, 0), 13, size: new Vector3(10, 1, 10));
@@ -216,11 +252,11 @@ namespace SYDENOR.Tests
         [Fact]
         public void MoveToArrivesAndEndsWithItsCallbacks()
         {
-            var loco = Walker();
+            var loco = Walker(typeof(CharacterController));
             bool? arrived = null, ended = null;
             var move = loco.GetOrCreateLocomotionAction<LocomotionActions.ActionMoveTo>(Locomotion.LocomotionType.ActionMoveTo);
             loco.RunLocomotionAction<LocomotionActions.ActionMoveTo>(Locomotion.LocomotionType.ActionMoveTo)
-                .SetTargetAndVelo(new Vector3(2, 0, 0), 2, false, ok => arrived = ok);
+                .SetTargetAndVelo(new Vector3(2, 0, 0), 2, arrivedCallback: ok => arrived = ok);
             move._actionEndCallback = ok => ended = ok;
             Assert.True(loco.CheckLocomotionActionRunning(Locomotion.LocomotionType.ActionMoveTo));
             Assert.Contains("ActionMoveTo", loco.GetStateString());
@@ -229,6 +265,7 @@ namespace SYDENOR.Tests
             Assert.True(arrived);
             Assert.True(ended);
             Assert.False(loco.IsAnyLocomotionActionRunning());
+            Assert.Empty(Errors);
         }
 
         [Fact]

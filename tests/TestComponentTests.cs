@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,10 +15,19 @@ namespace SYDENOR.Tests
             Set(entry, "_prefab", Engine.NewPrefab("TestAutoRecycle"));
             entry._option._autoRecycleFlag = true;
             entry._option._recycleInterval = 1f;
-            Place<SPool>("Test1", p => p._prefabOptions.Add(entry));
+            var pool = Place<SPool>("Test1", p => p._prefabOptions.Add(entry));
             Place<TestPool>("TestPool", t => t._testMode = TestPool.TestMode.AutoRecycleTest);
-            Frames(180);
+            var backs = new List<float>();
+            int active = 0;
+            for (int i = 0; i < 240; i++)
+            {
+                Frames(1);
+                int now = Enumerable.Range(0, pool.transform.childCount).Count(c => pool.transform.GetChild(c).gameObject.activeSelf);
+                if (now < active) backs.Add(Time.time);
+                active = now;
+            }
             Assert.InRange(entry.Count, 2, 8);
+            Assert.All(backs.Zip(backs.Skip(1), (a, b) => b - a), gap => Assert.InRange(gap, 0.5f, 0.62f));
             Assert.Contains(Logs, l => l.StartsWith("pool : Test1 >"));
         }
 
