@@ -27,7 +27,7 @@ namespace SYDENOR
                     UnityEngine.Debug.LogError( "load asset fail > " + path );
                     return null;
                 }
-                _tempPtrs.Add( path , ptr );
+                _tempPtrs[ path ] = ptr;
             }
             // If the cached object is not a T, this returns null rather than throwing.
             return ptr as T;

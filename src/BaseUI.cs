@@ -125,9 +125,9 @@ namespace SYDENOR
             if (curr.IsShow)
                 return curr;
 
-            // The false-then-true pair makes OnLost and OnActive fire when this parent was active.
+            // Only the top of a stack stays active: the parent loses it, the pushed UI gets it.
             SetUIActive(false);
-            SetUIActive(true);
+            curr.SetUIActive(true);
             curr._parent = this;
             curr.transform.localPosition = pos;
             curr.OnShow(args);

@@ -87,16 +87,13 @@ namespace SYDENOR
         private Vector3 P3;
         private float t;
 
-        /// <summary>
-        /// Unlike the quadratic Init, this does not reset t, so a reused instance keeps its old
-        /// position.
-        /// </summary>
         public void Init(Vector3 p0, Vector3 p1, Vector3 p2,Vector3 p3)
         {
             P0 = p0;
             P1 = p1;
             P2 = p2;
             P3 = p3;
+            t = 0;
         }
         public void SetT(float t)
         {

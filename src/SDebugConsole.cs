@@ -71,9 +71,7 @@ namespace SYDENOR
         public static string outputCmds(SDebugConsoleCmds cmds)
         {
             StringBuilder builder = new StringBuilder();
-            // No newline follows the group name, so the first command line is printed on the same
-            // line.
-            builder.Append($"pack : {cmds._cmdsName}");
+            builder.Append($"pack : {cmds._cmdsName}\n");
             foreach (var pair in cmds._cmdMap)
             {
                 var key = pair.Key;

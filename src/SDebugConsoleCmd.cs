@@ -53,8 +53,7 @@ namespace SYDENOR
         /// </summary>
         public void AddCmd(string cmd, Func<SDebugConsoleHandler, int> func)
         {
-            // Keys are lowercased, but typed input is only trimmed, so uppercase input will not
-            // match.
+            // Keys are lowercased, and so is the typed name in ParseCmd.
             var debug = new SDebugConsoleCmd() { _cmd = cmd.ToLower(), _func = func };
             AddCmd(debug);
         }
@@ -95,7 +94,7 @@ namespace SYDENOR
             // The format is "cmd:arg1,arg2". Only the text before the second ':' is used as
             // arguments, and with no ':' the argument array is null.
             string[] pair = sentence.Split(":".ToCharArray());
-            string cmdStr = pair[0];
+            string cmdStr = pair[0].ToLower();
             string[] params_values = null;
             if (pair.Length > 1)
             {
@@ -103,8 +102,7 @@ namespace SYDENOR
             }
 
             SDebugConsoleCmd cmd = null;
-            // Lookup is exact; spaces are trimmed only at the ends of the whole sentence, not
-            // around the ':'.
+            // Spaces are trimmed only at the ends of the whole sentence, not around the ':'.
             _cmdMap.TryGetValue(cmdStr, out cmd);
             if (cmd == null)
             {

@@ -634,13 +634,6 @@ namespace SYDENOR
 
                 for (int j = 0; j < rootNode.Length; j++)
                 {
-                    // Returns the first T found under any root, whichever it is; the name is only
-                    // used when that root has no T at all.
-                    T c = rootNode[j].GetComponentInChildren<T>();
-                    if (c != null)
-                    {
-                        return c;
-                    }
                     Transform t = rootNode[j].transform.Find(name);
                     if (t)
                     {
@@ -768,7 +761,7 @@ namespace SYDENOR
             int cnt = args.Length - 1;
             for(int i =0;i<cnt;i++)
             {
-                int randomSelect = UnityEngine.Random.Range(i + 1, args.Length);
+                int randomSelect = UnityEngine.Random.Range(i, args.Length);
                 T t = args[i];
                 args[i] = args[randomSelect];
                 args[randomSelect] = t;

@@ -59,9 +59,9 @@ namespace SYDENOR
             var barlen = _standardLen * progress;
             _bar.size = new Vector2(barlen, _standHeight);
 
-            // Shifts the centre by half the missing length: with length 1 and progress 0.5 the bar
-            // is 0.5 wide and sits at x = 0.25.
-            _bar.transform.localPosition = new Vector2((_standardLen - barlen) / 2f, 0);
+            // Shifts the centre back by half the missing length, so the left edge stays put: with
+            // length 1 and progress 0.5 the bar is 0.5 wide and sits at x = -0.25.
+            _bar.transform.localPosition = new Vector2(-(_standardLen - barlen) / 2f, 0);
         }
         public void SetProgressDataSource(Func<float> dataSource)
         {

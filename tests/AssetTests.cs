@@ -50,6 +50,10 @@ namespace SYDENOR.Tests
             Assert.Same(gem, ptrs.Load<GameObject>("items/gem.prefab"));
             Engine.PutAddressable("items/gem.prefab", prefab);
             Assert.Same(gem, ptrs.Load<GameObject>("items/gem.prefab"));
+            Object.DestroyImmediate(gem);
+            Assert.Same(prefab, ptrs.Load<GameObject>("items/gem.prefab"));
+            Engine.PutAddressable("items/gem.prefab", Engine.NewPrefab("Later"));
+            Assert.Same(prefab, ptrs.Load<GameObject>("items/gem.prefab"));
         }
 
         [Fact]
@@ -272,6 +276,14 @@ namespace SYDENOR.Tests
             var data = new[] { 1, 2, 3, 4, 5 };
             SUtils.Shuffe(ref data);
             Assert.Equal(15, System.Linq.Enumerable.Sum(data));
+            var orders = new HashSet<string>();
+            for (int i = 0; i < 600; i++)
+            {
+                var abc = new[] { 1, 2, 3 };
+                SUtils.Shuffe(ref abc);
+                orders.Add(string.Join("", abc));
+            }
+            Assert.Equal(6, orders.Count);
             var picked = new List<int>();
             SUtils.RandomValues(new List<int> { 1, 2, 3 }, picked, 5);
             Assert.Equal(new[] { 1, 2, 3 }, System.Linq.Enumerable.OrderBy(picked, x => x));
@@ -293,6 +305,9 @@ namespace SYDENOR.Tests
             Assert.True(SUtils.CheckSceneIsActive("SampleScene"));
             Assert.Equal("SampleScene", SUtils.GetCurrentSceneByName("samplescene").Value.name);
             Assert.Null(SUtils.GetCurrentSceneByName("menu"));
+            var crate = new GameObject("Crate");
+            crate.transform.SetParent(new GameObject("Props").transform);
+            Assert.Same(crate.AddComponent<BoxCollider>(), SUtils.FindSceneComponent<BoxCollider>("Crate"));
 
             int heard = 0;
             SEventManager.Dispose();
@@ -313,6 +328,8 @@ namespace SYDENOR.Tests
             var cubic = SBezierUtils.CreateBezier3(Vector3.zero, new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0));
             Assert.Equal(new Vector3(0.5f, 0.75f, 0), cubic.GetNextPoint(0.5f));
             Assert.Equal(new Vector3(1, 0, 0), cubic.GetPoint(1));
+            SBezierUtils.CreateBezier3(Vector3.zero, new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0), cubic);
+            Assert.Equal(new Vector3(0.5f, 0.75f, 0), cubic.GetNextPoint(0.5f));
 
             var a = new SBox { _center = Vector3.zero, _halfSize = Vector3.one };
             Assert.True(a.Contains(new Vector3(1, -1, 0.5f)));

@@ -44,6 +44,7 @@ namespace SYDENOR.Tests
             Frames(1);
             var calc = SDebugConsoleCmds.Create("calc");
             calc.AddCmd("boom", h => SDebugConsoleCmds.FAIL);
+            calc.AddCmd("ShowFPS", h => SDebugConsoleCmds.SUCCESS);
             SDebugConsoleCmds.Create("muted", false).AddCmd("ping", h => { h.AddOutput("pong"); return SDebugConsoleCmds.SUCCESS; });
 
             console._maxOutputLine = 4;
@@ -51,10 +52,12 @@ namespace SYDENOR.Tests
             Assert.Equal("[FAIL] boom\n[ARGS_COUNT_ERR] add:1\n[SUCCESS] hello\nhello\n", console._output.text);
             console.ParseInput("hello");
             Assert.Equal("[SUCCESS] hello\nhello\n[SUCCESS] hello\nhello\n", console._output.text);
+            console.ParseInput("ShowFPS");
+            Assert.Contains("[SUCCESS] ShowFPS\n", console._output.text);
 
             SDebugConsole.AddOutputDebugConsole();
             console.ParseInput("show cmds");
-            Assert.Contains("pack : calc  > boom\n", console._output.text);
+            Assert.Contains("pack : calc\n  > boom\n  > showfps\n", console._output.text);
             Assert.Contains("  > show cmds\n", console._output.text);
         }
 

@@ -52,9 +52,11 @@ namespace SYDENOR.Tests
             Assert.Same(shop, _ui.GetUI("ui/shop"));
             Assert.Same(shop, _ui.FindUI("shop"));
             Assert.Equal(_root.transform, shop.transform.parent);
-            Assert.Equal(new[] { "active root", "show shop" }, LogUI.Log);
+            Assert.Equal(new[] { "active shop", "show shop" }, LogUI.Log);
 
             var tip = shop.Push("ui/tip");
+            Assert.True(tip.IsUIActive);
+            Assert.False(shop.IsUIActive);
             Assert.NotSame(tip, shop.Push("ui/tip"));
             Assert.Same(tip, _ui.FindUI("tip"));
             LogUI.Log.Clear();
@@ -167,7 +169,7 @@ namespace SYDENOR.Tests
             Assert.Equal(0.25f, bar._bg.size.y, 3);
             bar.SetProgress(0.25f);
             Assert.Equal(0.5f, bar._bar.size.x, 3);
-            Assert.Equal(0.75f, bar._bar.transform.localPosition.x, 3);
+            Assert.Equal(-0.75f, bar._bar.transform.localPosition.x, 3);
 
             var target = new GameObject("Enemy").transform;
             target.position = new Vector3(3, 0, 0);
