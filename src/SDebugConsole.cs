@@ -51,8 +51,8 @@ namespace SYDENOR
         public static void AddOutputDebugConsole()
         {
             var cmds = SDebugConsoleCmds.Create("ConsoleSystem");
-            // Command names are lowercased when added and lookup is exact, so this is typed as
-            // "show cmds".
+            // Command names are lowercased when added and when typed, so any case of "show cmds"
+            // runs it.
             cmds.AddCmd("show cmds", (SDebugConsoleHandler handler) =>
             {
                 StringBuilder builder = new StringBuilder();

@@ -752,9 +752,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Each slot swaps with a strictly later slot (Sattolo's algorithm), so no element stays in
-        /// place, and only single-cycle permutations come out rather than a uniform shuffle. Arrays
-        /// of length 0 or 1 are left as they are.
+        /// Each slot swaps with itself or a later slot (Fisher-Yates), so every order can come out.
+        /// Arrays of length 0 or 1 are left as they are.
         /// </summary>
         public static void Shuffe<T>(ref T[] args)
         {
