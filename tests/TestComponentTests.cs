@@ -27,6 +27,7 @@ namespace SYDENOR.Tests
                 active = now;
             }
             Assert.InRange(entry.Count, 2, 8);
+            Assert.True(backs.Count > 3);
             Assert.All(backs.Zip(backs.Skip(1), (a, b) => b - a), gap => Assert.InRange(gap, 0.5f, 0.62f));
             Assert.Contains(Logs, l => l.StartsWith("pool : Test1 >"));
         }
