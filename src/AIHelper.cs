@@ -368,8 +368,8 @@ namespace SYDENOR
 
         private static Vector3 _tempPos;
         /// <summary>
-        /// Never returns 0, even for equal distances. The distance origin comes from the static
-        /// _tempPos set by SortByDistance.
+        /// Returns 0 for equal distances. The distance origin comes from the static _tempPos set
+        /// by SortByDistance.
         /// </summary>
         public static int sort_by_distance( RaycastHit a , RaycastHit b )
         {
@@ -378,6 +378,10 @@ namespace SYDENOR
             if ( dis1 > dis2 )
             {
                 return 1;
+            }
+            if ( dis1 == dis2 )
+            {
+                return 0;
             }
             return -1;
         }

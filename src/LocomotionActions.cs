@@ -32,8 +32,8 @@ namespace SYDENOR
             /// <summary>
             /// Disables the nav agent when stopPathFind is set, then derives the velocity and
             /// travel time from the current position. Example: target 10 units away at velo 5 gives
-            /// a 2 second timer and a velocity of length 5. A target at the current position
-            /// divides by zero, and velo must be non-zero.
+            /// a 2 second timer and a velocity of length 5. A target at the current position gives
+            /// a zero velocity and arrives on the first frame; velo must be non-zero.
             /// </summary>
             public ActionMoveTo SetTargetAndVelo( Vector3 target, float velo, bool stopPathFind = true, Action<bool> arrivedCallback = null)
             {
@@ -50,7 +50,7 @@ namespace SYDENOR
 
                 Vector3 dir = target - targetTrans.position;
                 float dist = dir.magnitude;
-                Vector3 normaldir = dir / dist;
+                Vector3 normaldir = dist > 0 ? dir / dist : Vector3.zero;
                 float time = dist / velo;
                 _timer.interval = time;
                 _timer.Restart();
@@ -485,9 +485,9 @@ namespace SYDENOR
             {
                 if( _timer.overTime )
                 {
-                    // After the first 0.5 seconds, half of gravity is added every frame rather
-                    // than per second, so the fall speed grows with frame rate until the cap.
-                    _veloY += _gravity * 0.5f;
+                    // After the first 0.5 seconds, gravity is added per second of frame time until
+                    // the cap.
+                    _veloY += _gravity * Time.smoothDeltaTime;
                 }
                 if( _veloY < _maxVeloY )
                 {

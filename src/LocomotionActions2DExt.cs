@@ -244,9 +244,8 @@ namespace SYDENOR
             {
                 if( _bezier2 != null )
                 {
-                    // Advances by fixedDeltaTime even though Action runs from Update, so the curve
-                    // speed does not follow the actual frame time.
-                    var pos = _bezier2.GetNextPoint( Time.fixedDeltaTime * _timeScale );
+                    // Advances by the frame's delta time, since Action runs from Update.
+                    var pos = _bezier2.GetNextPoint( Time.deltaTime * _timeScale );
                     _locomotion.targetTrans.position = pos;
                     if( _stopTime >= 0 && _bezier2.GetT() >= _stopTime )
                     {

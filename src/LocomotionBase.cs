@@ -81,8 +81,8 @@ namespace SYDENOR
         }
         List<LocomotionAction> _actionList = new List<LocomotionAction>( 3 );
         /// <summary>
-        /// Binds the action to this locomotion before checking. An action that is already running
-        /// elsewhere is ended with false and is not added twice. A locked locomotion rejects the
+        /// Binds the action to this locomotion only when it is added. An action that is already
+        /// running is ended with false and is not added twice. A locked locomotion rejects the
         /// action unless forceAdd is set.
         /// </summary>
         public bool AddLocomotionAction( LocomotionAction action, bool forceAdd = false )
@@ -92,7 +92,6 @@ namespace SYDENOR
                 return false;
             }
 
-            action.AddLocomotion( this );
             if( action._inAction )
             {
                 action.onEnd( false );
@@ -100,6 +99,7 @@ namespace SYDENOR
             }
             else
             {
+                action.AddLocomotion( this );
                 action._inAction = true;
                 _actionList.Add( action );
                 return true;
@@ -109,14 +109,14 @@ namespace SYDENOR
         public void ClearLocomotionActions()
         {
             // Ends actions in reverse order, with callbacks receiving false, and detaches each
-            // one.
-            for( int i = _actionList.Count - 1; i >= 0; i-- )
+            // one. Each leaves the list before its callback, which may change the list.
+            for( int i = _actionList.Count - 1; i >= 0; i = Math.Min( i, _actionList.Count ) - 1 )
             {
                 var act = _actionList[i];
                 act._inAction = false;
+                _actionList.RemoveAt( i );
                 act.onEnd( false );
                 act._locomotion = null;
-                _actionList.RemoveAt( i );
             }
         }
         public void RemoveLocomotionAction( LocomotionAction action )
@@ -124,9 +124,9 @@ namespace SYDENOR
             if( action._inAction )
             {
                 action._inAction = false;
+                _actionList.Remove( action );
                 action.onEnd( false );
                 action._locomotion = null;
-                _actionList.Remove( action );
             }
         }
         public bool IsLocomotionActionRunning( LocomotionAction action )
@@ -298,7 +298,8 @@ namespace SYDENOR
 
         /// <summary>
         /// Runs the actions backwards so that removing a finished action does not skip the next
-        /// one. Actions added during iteration are not run until the next frame. deltaPosition
+        /// one. A finished action leaves the list before its end callback, which may add or remove
+        /// actions. Actions added during iteration are not run until the next frame. deltaPosition
         /// covers only the movement done here.
         /// </summary>
         void runActions()
@@ -309,14 +310,14 @@ namespace SYDENOR
             }
 
             _lastPosition = _targetTrans.position;
-            for( int i = _actionList.Count - 1; i >= 0; i-- )
+            for( int i = _actionList.Count - 1; i >= 0; i = Math.Min( i, _actionList.Count ) - 1 )
             {
                 LocomotionAction act = _actionList[i];
                 if( act.Action() )
                 {
                     act._inAction = false;
-                    act.onEnd( true );
                     _actionList.RemoveAt( i );
+                    act.onEnd( true );
                 }
             }
             _currPosition = _targetTrans.position;

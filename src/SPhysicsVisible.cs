@@ -28,9 +28,9 @@ namespace SYDENOR
             var pos = transform.position + Vector3.Scale(_collider.center, transform.lossyScale);
             var size = Vector3.Scale(_collider.size, transform.lossyScale);
             var eulerAngles = transform.transform.eulerAngles;
-            // Only an exact 90 degree yaw swaps width and depth; any other rotation draws an
-            // axis-aligned box.
-            if (eulerAngles.y == 90f)
+            // Only a 90 degree yaw, within float error, swaps width and depth; any other rotation
+            // draws an axis-aligned box.
+            if (Mathf.Abs(eulerAngles.y - 90f) < 0.01f)
             {
                 size = new Vector3(size.z, size.y, size.x);
                 Gizmos.DrawWireCube(pos, size);

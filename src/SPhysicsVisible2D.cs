@@ -23,12 +23,12 @@ namespace SYDENOR
                 _collider = GetComponent<BoxCollider2D>();
             }
             Gizmos.color = SColor.GetColor(_color);
-            // Rotation is ignored apart from an exact y of 90, where the x and z sizes are
-            // swapped.
+            // Rotation is ignored apart from a y of 90, within float error, where the x and z sizes
+            // are swapped.
             var pos = (transform.position + Vector3.Scale(_collider.offset, transform.lossyScale));
             var size = Vector3.Scale(_collider.size, transform.lossyScale);
 
-            if (this.transform.transform.eulerAngles.y == 90)
+            if (Mathf.Abs(this.transform.transform.eulerAngles.y - 90) < 0.01f)
             {
                 Vector3 s = new Vector3(size.z, size.y, size.x);
                 Gizmos.DrawWireCube(pos, s);

@@ -91,14 +91,13 @@ namespace SYDENOR
         /// </summary>
         public Transform ObtainRandom()
         {
-            var count = _prefabOptions.Count;
-            // The index range includes disabled or duplicate entries, whose names are either
-            // missing from the map (and throw) or resolve to the first entry with that name.
+            var count = _prefabsMap.Count;
+            // Draws from the map, which holds only the enabled entries, each name once.
             var index = UnityEngine.Random.Range(0, count);
 
-            var item = _prefabOptions[index];
+            var item = new List<Prefabs>(_prefabsMap.Values)[index];
             
-            return this[item.Name].Obtain();
+            return item.Obtain();
         }
 
         public int GetPrefabsCount()
@@ -108,8 +107,9 @@ namespace SYDENOR
 
         public Transform ObtainByIndex(int index)
         {
-            // The index refers to _prefabOptions, not to the map, so the same disabled or
-            // duplicate caveat applies; an index out of range throws.
+            // The index refers to _prefabOptions, not to the map: a disabled entry's name is
+            // missing from the map and throws, a duplicate resolves to the first entry with that
+            // name, and an index out of range throws.
             var item = _prefabOptions[index];
             
             return this[item.Name].Obtain();
@@ -326,6 +326,9 @@ namespace SYDENOR
             for (int i = _obtainList.Count - 1; i >= 0; --i)
             {
                 var trans = _obtainList[i];
+                //transform already was destroyed.
+                if (trans == null)
+                    continue;
 
                 _handleBack(i);
             }

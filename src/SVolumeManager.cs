@@ -172,14 +172,17 @@ namespace SYDENOR
 
         /// <summary>
         /// With an empty queue, the volume that was current gets Inactive, moves to previous, and
-        /// current is cleared.
+        /// current is cleared; later empty frames keep the previous volume.
         /// </summary>
         public void UpdateGroup()
         {
             if (_volumeQueue.Count <= 0)
             {
-                _currVolume?.OnVolumeInactive();
-                _prevVolume = _currVolume;
+                if (_currVolume != null)
+                {
+                    _currVolume.OnVolumeInactive();
+                    _prevVolume = _currVolume;
+                }
                 _currVolume = null;
                 return;
             }

@@ -37,6 +37,22 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void RandomSkipsDisabledEntriesAndForcedRecycleSkipsDestroyedInstances()
+        {
+            var off = Entry("Off");
+            Set(off, "_enable", false);
+            var pool = Pool(off, Entry("Bullet"));
+            for (int i = 0; i < 6; i++) Assert.Equal("Bullet(Clone)", pool.ObtainRandom().name);
+
+            var gone = pool.Obtain("Bullet");
+            Object.Destroy(gone.gameObject);
+            Frames(1);
+            pool["Bullet"].ForceRecycleAll();
+            for (int i = 0; i < 8; i++) Assert.True(pool.Obtain("Bullet") != null);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void CapRefusesGrowthOrReusesTheOldestWithFIFO()
         {
             var pool = Pool(Entry("Capped", o => { o._limitInstances = true; o._limitCount = 2; }),

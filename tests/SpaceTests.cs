@@ -93,6 +93,9 @@ namespace SYDENOR.Tests
             hits.Add(h1); hits.Add(h2);
             AIHelper.SortByDistance(Vector3.zero, hits);
             Assert.Equal("front", hits[0].collider.name);
+            hits.AddRange(Enumerable.Repeat(h1, 16));
+            AIHelper.SortByDistance(Vector3.zero, hits);
+            Assert.Equal("front", hits[0].collider.name);
         }
 
         [Fact]
@@ -185,6 +188,7 @@ namespace SYDENOR.Tests
             hero.transform.position = new Vector3(20, 0, 0);
             Frames(3, 0.02f);
             Assert.Null(manager.GetCurrVolume());
+            Assert.Same(high, manager.GetPrevVolume());
             Assert.Equal(new[] { "Active high", "Inactive high" }, high.GetComponent<Receiver>().Log.GetRange(0, 2));
 
             manager.Clear();
@@ -295,6 +299,32 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void AnActionStaysWithItsLocomotionAndItsEndMayRemoveOthers()
+        {
+            var loco = Walker();
+            var other = Walker();
+            other.transform.position = new Vector3(0, 0, 5);
+            var endless = new LocomotionActions.ActionMoveDirect();
+            loco.AddLocomotionAction(endless);
+            endless.SetVeloXZ(new Vector3(1, 0, 0));
+            Assert.False(other.AddLocomotionAction(endless));
+            Frames(2, 0.1f);
+            Assert.Equal(new Vector3(0, 0, 5), other.transform.position);
+            Assert.Equal(0.2f, loco.transform.position.x, 3);
+
+            var ends = new List<bool>();
+            endless._actionEndCallback = ends.Add;
+            var timed = new LocomotionActions.ActionMoveDirect();
+            loco.AddLocomotionAction(timed);
+            timed.SetVeloXZ(Vector3.zero, true, 0.15f);
+            timed._actionEndCallback = ok => loco.RemoveLocomotionAction(endless);
+            Frames(3, 0.1f);
+            Assert.Equal(new[] { false }, ends);
+            Assert.Equal(0, loco.GetLocomotionActionCount());
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void PlaneRotationTakesTheShortWay()
         {
             var loco = Walker();
@@ -364,9 +394,9 @@ namespace SYDENOR.Tests
             var bezier = new LocomotionActions2DExt.MoveBezier2();
             loco.AddLocomotionAction(bezier);
             bezier.SetBezier(new Vector2(1, 2), new Vector2(2, 0));
-            Frames(49);
+            Frames(9, 0.1f);
             Assert.True(bezier._inAction);
-            Frames(2);
+            Frames(2, 0.1f);
             Assert.False(bezier._inAction);
             Assert.Equal(2f, loco.transform.position.x, 1);
         }
