@@ -236,15 +236,17 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// Destroys children before detaching from the parent and hiding; the GameObject is
-        /// destroyed at the end of the frame.
+        /// Destroys children, last first since each one detaches itself, before detaching from the
+        /// parent and hiding; the GameObject is destroyed at the end of the frame. Only a _single
+        /// UI is in the cache.
         /// </summary>
         public void DestroySelf()
         {
-            SGameUI.Instance.destroyUI(UIId);
+            if (_single)
+                SGameUI.Instance.destroyUI(UIId);
             if (_children != null)
             {
-                for (int i = 0; i < _children.Count; i++)
+                for (int i = _children.Count - 1; i >= 0; i--)
                 {
                     _children[i].DestroySelf();
                 }

@@ -32,11 +32,11 @@ namespace SYDENOR
             return _args[index];
         }
         /// <summary>
-        /// No bounds check and culture-dependent parsing; bad or missing input throws.
+        /// No bounds check; parses with the invariant culture; bad or missing input throws.
         /// </summary>
         public float GetFloat(int index)
         {
-            return float.Parse(_args[index]);
+            return float.Parse(_args[index], System.Globalization.CultureInfo.InvariantCulture);
         }
         public int GetInt(int index)
         {

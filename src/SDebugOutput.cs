@@ -83,12 +83,12 @@ namespace SYDENOR
                     continue;
                 }
 
-                sb.Append(_debugSources[i]._source());
-
-                if ( i != last )
+                if ( sb.Length > 0 )
                 {
                     sb.Append('\n');
                 }
+
+                sb.Append(_debugSources[i]._source());
             }
 
             _text.text = sb.ToString();

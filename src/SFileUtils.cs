@@ -153,6 +153,10 @@ namespace SYDENOR
         public static string GetPurePath(string path)
         {
             var reverseIndex = path.LastIndexOf(".");
+            if ( reverseIndex < 0 )
+            {
+                return path;
+            }
             path = path.Substring(0, reverseIndex);
             return path;
         }
@@ -188,7 +192,7 @@ namespace SYDENOR
         {
             using ( var file = File.Create(path) )
             {
-                byte[] data = Encoding.Default.GetBytes(stringInfo);
+                byte[] data = Encoding.UTF8.GetBytes(stringInfo);
                 file.Write(data, 0, data.Length);
                 file.Close();
             }

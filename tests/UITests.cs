@@ -89,9 +89,13 @@ namespace SYDENOR.Tests
             Assert.False(shop.IsShow);
 
             _ui.Push("ui/shop");
+            Prefab("ui/tip", "tip", single: false);
+            shop.Push("ui/tip"); shop.Push("ui/tip");
+            LogUI.Log.Clear();
             shop.DestroySelf();
             Frames(1);
             Assert.False(shop);
+            Assert.Equal(new[] { "hide tip", "hide tip", "hide ui/shop" }, LogUI.Log);
             Assert.Throws<KeyNotFoundException>(() => _ui.GetUI("ui/shop"));
             Assert.NotSame(shop, _ui.Push("ui/shop"));
         }
