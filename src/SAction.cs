@@ -126,13 +126,14 @@ namespace SYDENOR
 
             /// <summary>
             /// Gives the running action Exit(true). Cancelling right after the last action, before
-            /// Update marks completion, indexes past the end.
+            /// Update marks completion, only completes the handler.
             /// </summary>
             public void Cancel()
             {
                 if ( !_isCompleted )
                 {
-                    _actions[ _currIndex ].cancel();
+                    if ( _currIndex < _actions.Length )
+                        _actions[ _currIndex ].cancel();
                     _isCompleted = true;
                 }
             }

@@ -130,8 +130,8 @@ namespace SYDENOR
             }
 
             //用来记录执行时的更新
-            static List<Action<object[]>> _tempDeleteList = new List<Action<object[]>>();
-            static List<Action<object[]>> _tempAddList = new List<Action<object[]>>();
+            List<Action<object[]>> _tempDeleteList = new List<Action<object[]>>();
+            List<Action<object[]>> _tempAddList = new List<Action<object[]>>();
             internal bool _lock;
 
             void addTempDeleteList(Action<object[]> action)
@@ -160,24 +160,37 @@ namespace SYDENOR
                 _tempDeleteList.Clear();
             }
 
+            /// <summary>
+            /// The outermost trigger of this event unlocks it and applies the pending changes,
+            /// also when a listener throws.
+            /// </summary>
             internal void triggerEvent(object[] args)
             {
+                bool outer = !_lock;
                 _lock = true;
 
-                for ( int i = _events.Count - 1; i >= 0; i-- )
+                try
                 {
-                    _events[i](args);
-                }
-                if ( _eventsMap != null )
-                {
-                    foreach ( var temp in _eventsMap )
+                    for ( int i = _events.Count - 1; i >= 0; i-- )
                     {
-                        temp.Value(args);
+                        _events[i](args);
+                    }
+                    if ( _eventsMap != null )
+                    {
+                        foreach ( var temp in _eventsMap )
+                        {
+                            temp.Value(args);
+                        }
                     }
                 }
-
-                _lock = false;
-                updateTempList();
+                finally
+                {
+                    if ( outer )
+                    {
+                        _lock = false;
+                        updateTempList();
+                    }
+                }
             }
 
 

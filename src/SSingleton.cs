@@ -30,11 +30,15 @@ namespace SYDENOR
 
         /// <summary>
         /// The finalizer runs on the GC thread, so SingletonDestroy may run off the main thread.
+        /// Only the registered instance clears the static; a collected extra instance does not.
         /// </summary>
         ~PureSingleton()
         {
-            _instance.SingletonDestroy();
-            _instance = null;
+            if (ReferenceEquals(_instance, this))
+            {
+                _instance.SingletonDestroy();
+                _instance = null;
+            }
         }
     }
 
@@ -242,8 +246,8 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// True after any instance is destroyed, because OnDestroy locks the type for good unless
-        /// UnlockCreate is called.
+        /// True after the registered instance is destroyed, because its OnDestroy locks the type
+        /// for good unless UnlockCreate is called.
         /// </summary>
         public static bool IsDestroy()
         {
@@ -253,10 +257,13 @@ namespace SYDENOR
         private void OnDestroy()
         {
             SingletonDestroy();
-            _instance = null;
-            // Locking here stops Instance from recreating the object during shutdown, when Unity
-            // is destroying everything.
-            LockCreate(typeof(T));
+            // Only the registered instance clears the static. Locking here stops Instance from
+            // recreating the object during shutdown, when Unity is destroying everything.
+            if (_instance == this)
+            {
+                _instance = null;
+                LockCreate(typeof(T));
+            }
         }
     }
 }

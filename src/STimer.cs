@@ -12,7 +12,15 @@ namespace SYDENOR
         public bool pause
         {
             get => _pauseFlag;
-            set => _pauseFlag = value;
+            set
+            {
+                // Unpausing resets the delta baseline, so the paused span is not counted.
+                if (_pauseFlag && !value)
+                {
+                    _prevTime = Time.time;
+                }
+                _pauseFlag = value;
+            }
         }
 
         private float _interval;

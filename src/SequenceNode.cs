@@ -6,11 +6,11 @@ namespace SYDENOR
     public class SequenceNode : BaseNode
     {
         /// <summary>
-        /// Throws if no child has been added, since _childrenNodes stays null until AddNode.
+        /// _childrenNodes stays null until AddNode, so a node with no child has none to reset.
         /// </summary>
         public override void OnReset()
         {
-            for (var i = 0; i < _childrenNodes.Count; i++)
+            for (var i = 0; _childrenNodes != null && i < _childrenNodes.Count; i++)
             {
                 _childrenNodes[i].Reset();
             }
@@ -74,7 +74,7 @@ namespace SYDENOR
 
         public override void OnReset()
         {
-            for (var i = 0; i < _childrenNodes.Count; i++)
+            for (var i = 0; _childrenNodes != null && i < _childrenNodes.Count; i++)
             {
                 _childrenNodes[i].Reset();
             }

@@ -73,6 +73,26 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void TimersDoNotCountThePausedSpan()
+        {
+            var timer = new STimer(1f);
+            var rand = new SRandTimer(1f, 1f);
+            timer.Restart();
+            rand.Restart();
+            Frames(3, 0.1f);
+            Assert.False(timer.OverTime());
+            Assert.False(rand.OverTime());
+            timer.pause = rand.pause = true;
+            Frames(10, 0.1f);
+            timer.pause = rand.pause = false;
+            Assert.False(timer.OverTime());
+            Assert.False(rand.OverTime());
+            Frames(8, 0.1f);
+            Assert.True(timer.OverTime());
+            Assert.True(rand.OverTime());
+        }
+
+        [Fact]
         public void CoolTimerIsReadyAgainAfterItsCoolTime()
         {
             var cool = new CoolTimer(1f);
@@ -134,6 +154,15 @@ namespace SYDENOR.Tests
             SEventManager.Instance.TriggerEvent("ev");
             Assert.Equal(1, calls);
             Assert.Equal(1, added);
+
+            int others = 0;
+            SEventManager.Instance.AddEventListener("other", a => others++);
+            System.Action<object[]> relay = null;
+            relay = args => { SEventManager.Instance.RemoveEventListener("ev", relay); SEventManager.Instance.TriggerEvent("other"); };
+            SEventManager.Instance.AddEventListener("ev", relay);
+            SEventManager.Instance.TriggerEvent("ev");
+            SEventManager.Instance.TriggerEvent("ev");
+            Assert.Equal(1, others);
         }
     }
 
@@ -200,6 +229,11 @@ namespace SYDENOR.Tests
     public class SceneSingleton : SSingleton<SceneSingleton> { }
     public class AutoSingleton : SSingletonAuto<AutoSingleton> { }
     public class GlobalSingleton : SGlobalSingleton<GlobalSingleton> { }
+    public class PureOne : PureSingleton<PureOne>
+    {
+        public int Destroyed;
+        public override void SingletonDestroy() => Destroyed++;
+    }
 
     public class SingletonTests : EngineTest
     {
@@ -232,11 +266,26 @@ namespace SYDENOR.Tests
         {
             var instance = GlobalSingleton.Instance;
             Assert.Empty(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects());
+            Object.Destroy(new GameObject("duplicate").AddComponent<GlobalSingleton>().gameObject);
+            Frames(1);
+            Assert.False(GlobalSingleton.IsDestroy());
+            Assert.Same(instance, GlobalSingleton.Instance);
             Object.Destroy(instance.gameObject);
             Frames(1);
             Assert.True(GlobalSingleton.IsDestroy());
             Assert.Null(GlobalSingleton.Instance);
             GlobalSingleton.UnlockCreate(typeof(GlobalSingleton));
+        }
+
+        [Fact]
+        public void ACollectedExtraPureSingletonLeavesTheInstance()
+        {
+            var live = PureOne.Instance;
+            ((System.Action)(() => new PureOne()))();
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            Assert.Same(live, PureOne.Instance);
+            Assert.Equal(0, live.Destroyed);
         }
     }
 }

@@ -78,6 +78,10 @@ namespace SYDENOR.Tests
             once.Update();
             once.Update();
             Assert.True(once.isCompleted);
+            once.Reset();
+            once.Update();
+            once.Cancel();
+            Assert.True(once.isCompleted);
         }
 
         [Fact]
