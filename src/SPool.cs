@@ -245,7 +245,8 @@ namespace SYDENOR
                     if (_option._limitFIFO)
                     {
                         // At the cap with FIFO, the oldest instance is taken from whoever holds
-                        // it. Its parent and active state are unchanged; only the callbacks run.
+                        // it. Its active state is unchanged, it goes under a given parent, and the
+                        // callbacks run.
                         trans = _obtainList[0];
                         _obtainList.RemoveAt(0);
                         _obtainList.Add(trans);
@@ -256,6 +257,11 @@ namespace SYDENOR
                         if (_onObtainCallback != null)
                             _onObtainCallback(trans);
 
+                        if (parent != null)
+                        {
+                            trans.SetParent(parent, false);
+                            trans.localPosition = localPos;
+                        }
                         return trans;
                     }
                     else

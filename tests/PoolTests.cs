@@ -62,8 +62,12 @@ namespace SYDENOR.Tests
             Assert.Equal(2, pool.Count("Capped"));
 
             var oldest = pool.Obtain("Fifo");
-            pool.Obtain("Fifo");
+            var next = pool.Obtain("Fifo");
             Assert.Same(oldest, pool.Obtain("Fifo"));
+            var holder = new GameObject("holder").transform;
+            Assert.Same(next, pool["Fifo"].Obtain(holder, Vector3.up));
+            Assert.Equal(holder, next.parent);
+            Assert.Equal(Vector3.up, next.localPosition);
         }
 
         [Fact]
