@@ -238,12 +238,12 @@ namespace SYDENOR
         /// <summary>
         /// Destroys children, last first since each one detaches itself, before detaching from the
         /// parent and hiding; the GameObject is destroyed at the end of the frame. Only a _single
-        /// UI is in the cache.
+        /// UI is in the cache, under its path, which is also its name.
         /// </summary>
         public void DestroySelf()
         {
             if (_single)
-                SGameUI.Instance.destroyUI(UIId);
+                SGameUI.Instance.destroyUI(name);
             if (_children != null)
             {
                 for (int i = _children.Count - 1; i >= 0; i--)

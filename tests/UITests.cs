@@ -82,7 +82,7 @@ namespace SYDENOR.Tests
         [Fact]
         public void DestroySelfLeavesTheCacheAndPopByPathReadsTheResourcesPrefab()
         {
-            var prefab = Prefab("ui/shop", "ui/shop");
+            var prefab = Prefab("ui/shop", "shop");
             Engine.PutResource("UI/Shop", prefab);
             var shop = _ui.Push("ui/shop");
             _root.PopByPath("UI/Shop");
@@ -95,7 +95,7 @@ namespace SYDENOR.Tests
             shop.DestroySelf();
             Frames(1);
             Assert.False(shop);
-            Assert.Equal(new[] { "hide tip", "hide tip", "hide ui/shop" }, LogUI.Log);
+            Assert.Equal(new[] { "hide tip", "hide tip", "hide shop" }, LogUI.Log);
             Assert.Throws<KeyNotFoundException>(() => _ui.GetUI("ui/shop"));
             Assert.NotSame(shop, _ui.Push("ui/shop"));
         }
