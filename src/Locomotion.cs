@@ -86,14 +86,13 @@ namespace SYDENOR
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
             sb.Append("actionMap : ");
-            foreach (var VARIABLE in _actionMap.Keys)
+            foreach (var actionType in _actionMap.Keys)
             {
-                sb.Append(VARIABLE.Name)
+                sb.Append(actionType.Name)
                     .Append(", ");
             }
             sb.Append('\n');
-           var str = base.GetStateString();
-           sb.Append(str);
+            sb.Append(base.GetStateString());
             return sb.ToString();
         }
     }

@@ -296,9 +296,9 @@ namespace SYDENOR
             /// </summary>
             public override bool Action()
             {
-                float setp = Time.smoothDeltaTime * _targetRotateSpeed;
-                _eulerY += setp;
-                if( setp > 0 )
+                float step = Time.smoothDeltaTime * _targetRotateSpeed;
+                _eulerY += step;
+                if( step > 0 )
                 {
                     if( _eulerY >= _targetPlaneDeg )
                     {
@@ -306,7 +306,7 @@ namespace SYDENOR
                         return true;
                     }
                 }
-                else if( setp < 0 )
+                else if( step < 0 )
                 {
                     if( _eulerY <= _targetPlaneDeg )
                     {
@@ -317,7 +317,7 @@ namespace SYDENOR
                 else
                     return true;
 
-                targetTrans.RotateAround( targetTrans.position, targetTrans.up, setp );
+                targetTrans.RotateAround( targetTrans.position, targetTrans.up, step );
                 return false;
             }
 

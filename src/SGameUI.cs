@@ -172,12 +172,12 @@ namespace SYDENOR
         String GetCacheInfo()
         {
             StringBuilder strb = new StringBuilder();
-            foreach (var VARIABLE in _gameUICaches)
+            foreach (var cache in _gameUICaches)
             {
                 strb.Append("k = ")
-                    .Append(VARIABLE.Key)
+                    .Append(cache.Key)
                     .Append(" v = ")
-                    .Append((bool) VARIABLE.Value)
+                    .Append((bool) cache.Value)
                     .Append(", ");
             }
 
@@ -227,7 +227,6 @@ namespace SYDENOR
         /// </summary>
         public bool RaycastBlocks(Vector3 touchPos)
         {
-            var canvas = this.GetComponent<Canvas>();
             Vector2 screenPoint = new Vector2(touchPos.x, touchPos.y);
 
             bool raycast = false;

@@ -42,9 +42,9 @@ namespace SYDENOR
                 return;
             }
 
-            string volidTag = _volume._volumeTriggerTag;
+            string triggerTag = _volume._volumeTriggerTag;
             // An empty tag disables the cell completely.
-            if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
+            if (!string.IsNullOrEmpty(triggerTag) && otherTrans.gameObject.CompareTag(triggerTag))
             {
                 if (!pass_filter(otherTrans)) return;
                 _volume.trigger_cell_enter();
@@ -59,8 +59,8 @@ namespace SYDENOR
             {
                 return;
             }
-            string volidTag = _volume._volumeTriggerTag;
-            if (!string.IsNullOrEmpty(volidTag) && otherTrans.gameObject.CompareTag(volidTag))
+            string triggerTag = _volume._volumeTriggerTag;
+            if (!string.IsNullOrEmpty(triggerTag) && otherTrans.gameObject.CompareTag(triggerTag))
             {
                 if (!pass_filter(otherTrans)) return;
                 _volume.trigger_cell_exit();
