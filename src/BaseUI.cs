@@ -25,8 +25,7 @@ namespace SYDENOR
                 // Without a serialized id, the GameObject name without its clone suffix is used.
                 if (string.IsNullOrEmpty(_uiId))
                 {
-                    var name = SUtils.RemoveCloneString(gameObject.name);
-                    return name;
+                    return SUtils.RemoveCloneString(gameObject.name);
                 }
 
                 return _uiId;

@@ -209,7 +209,6 @@ namespace SYDENOR
         private void change_next_state() 
         {
             HSMState<T> curState = _children[ _currChild ];
-            HSMState<T> nextState = _children[ _nextChild ];
             if ( curState._initFlag ) 
             {
                 curState.Exit();

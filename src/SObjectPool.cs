@@ -272,7 +272,6 @@ namespace SYDENOR
             // place.
             for (int i = _obtainList.Count - 1; i >= 0; --i)
             {
-                var trans = _obtainList[i];
                 _handleBack(i);
             }
         }

@@ -27,7 +27,7 @@ namespace SYDENOR
             // world units.
             var pos = transform.position + Vector3.Scale(_collider.center, transform.lossyScale);
             var size = Vector3.Scale(_collider.size, transform.lossyScale);
-            var eulerAngles = transform.transform.eulerAngles;
+            var eulerAngles = transform.eulerAngles;
             // Only a 90 degree yaw, within float error, swaps width and depth; any other rotation
             // draws an axis-aligned box.
             if (Mathf.Abs(eulerAngles.y - 90f) < 0.01f)

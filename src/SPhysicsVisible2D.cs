@@ -28,7 +28,7 @@ namespace SYDENOR
             var pos = (transform.position + Vector3.Scale(_collider.offset, transform.lossyScale));
             var size = Vector3.Scale(_collider.size, transform.lossyScale);
 
-            if (Mathf.Abs(this.transform.transform.eulerAngles.y - 90) < 0.01f)
+            if (Mathf.Abs(transform.eulerAngles.y - 90) < 0.01f)
             {
                 Vector3 s = new Vector3(size.z, size.y, size.x);
                 Gizmos.DrawWireCube(pos, s);

@@ -493,7 +493,7 @@ namespace SYDENOR
         {
             // Instantiate copies the prefab's active state; _expandFreeList deactivates the copy
             // after the create callback has run.
-            Transform trans = ((GameObject)UnityEngine.Object.Instantiate(_prefab)).transform;
+            Transform trans = UnityEngine.Object.Instantiate(_prefab).transform;
             trans.parent = parent;
             trans.localPosition = Vector3.zero;
             

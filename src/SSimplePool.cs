@@ -113,8 +113,6 @@ namespace SYDENOR
         {
             for (int i = _obtainList.Count - 1; i >= 0; --i)
             {
-                var trans = _obtainList[i];
-
                 _handleBack(i);
             }
         }
@@ -128,7 +126,6 @@ namespace SYDENOR
             // taken back.
             for (int i = _obtainList.Count - 1; i >= 0; --i)
             {
-                var trans = _obtainList[i];
                 _handleBack(i);
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Text;
 using UnityEngine;
 
@@ -81,8 +80,7 @@ namespace SYDENOR
         /// </summary>
         public static Vector2 LerpV2(Vector2 src, Vector2 target, float t, float maxX = -1, float maxY = -1)
         {
-            Vector2 pos = new Vector2();
-            pos = Vector2.Lerp(src, target, t);
+            Vector2 pos = Vector2.Lerp(src, target, t);
             Vector2 d = pos - src;
 
             if (maxX > 0)
@@ -337,8 +335,7 @@ namespace SYDENOR
         public static GameObject LoadPrefabSrcAsset(string assetPath)
         {
             // Blocks the main thread until the Addressables load completes.
-            var assetPrefab = SAssetsManager.Instance.LoadAsset<GameObject>(assetPath).WaitForCompletion();
-            return assetPrefab;
+            return SAssetsManager.Instance.LoadAsset<GameObject>(assetPath).WaitForCompletion();
         }
 
         public static GameObject InstantiatePrefabAsset(string assetPath, Transform parent = null, bool removeCloneString = true)
@@ -722,8 +719,7 @@ namespace SYDENOR
 
         public static Sprite LoadSprite(string spritePath)
         {
-            Sprite s = SAssetsManager.Instance.LoadAsset<Sprite>(spritePath).WaitForCompletion();
-            return s;
+            return SAssetsManager.Instance.LoadAsset<Sprite>(spritePath).WaitForCompletion();
         }
 
         public static Sprite LoadSprite(string spritePath, string frameName)
@@ -740,8 +736,7 @@ namespace SYDENOR
         {
             // Addressables sub-object syntax: "path[frame]".
             string path = spritePath + "[" + frameName + "]";
-            Sprite s = SAssetsManager.Instance.LoadAsset<Sprite>(path).WaitForCompletion();
-            return s;
+            return SAssetsManager.Instance.LoadAsset<Sprite>(path).WaitForCompletion();
         }
 
         public static Sprite LoadSprite(string spritePath, int index)

@@ -47,8 +47,6 @@ namespace SYDENOR
             // earlier ones.
             _controller?.setCurrentStateBase(this, layerIndex);
 
-            _lastPlayTimes = 0;
-
             // 和事件有关
             _tempAnimaTime = 0;
             _lastPlayTimes = 0;
