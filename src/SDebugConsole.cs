@@ -64,7 +64,7 @@ namespace SYDENOR
                 }
                 handler.output = builder.ToString();
                 SLog.Print(builder.ToString());
-                return 1;
+                return SDebugConsoleCmds.SUCCESS;
             });
         }
 

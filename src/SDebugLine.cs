@@ -32,8 +32,6 @@ namespace SYDENOR
             {
                 _autoDestroy = true;
                 _timer.interval = aliveTime;
-                // Restart(-1f) is called on the same STimer type used by the TestPool obtain
-                // timer.
                 _timer.Restart(-1f);
             }
             Vector3[] points = new Vector3[] { start, end };

@@ -25,8 +25,6 @@ namespace SYDENOR
 
         private void Awake()
         {
-            // Restart(-1) is called on the obtain timer here and on the line timer in SDebugLine;
-            // the back timer is restarted with no argument.
             _timer.Restart(-1);
             _timerBack.Restart();
             addCount = 0;
