@@ -485,9 +485,10 @@ namespace SYDENOR
             {
                 if( _timer.overTime )
                 {
-                    // After the first 0.5 seconds, gravity is added per second of frame time until
-                    // the cap.
-                    _veloY += _gravity * Time.smoothDeltaTime;
+                    // The timer fires every 0.5 seconds, and each firing adds half a second of
+                    // gravity, so the speed grows by gravity per second at any frame rate until the
+                    // cap.
+                    _veloY += _gravity * 0.5f;
                 }
                 if( _veloY < _maxVeloY )
                 {

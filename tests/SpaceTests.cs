@@ -366,7 +366,7 @@ namespace SYDENOR.Tests
             var loco = Walker(typeof(CharacterController));
             loco.transform.position = new Vector3(0, 4, 0);
             loco.AddLocomotionAction(new LocomotionActions.ActionGravity().SetGravity(-10));
-            Frames(60, 0.05f);
+            Frames(30, 0.05f);
             Assert.Equal(1.5f, loco.transform.position.y, 3);
             Assert.True(loco.characterController.isGrounded);
         }
